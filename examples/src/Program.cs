@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+
+namespace Examples
+{
+	/// <summary>
+	/// One verb per job: Examples.exe VERB [ARGS...]
+	/// </summary>
+	internal static class Program
+	{
+		private static readonly Dictionary<string, Action<string[]>> Verbs = new Dictionary<string, Action<string[]>>
+		{
+			{ "token", Part002.Token },
+			{ "span", Part002.Span },
+			{ "visualize", Part002.Visualize },
+			{ "factory", Part004.Factory },
+			{ "ctx", Part005.Ctx },
+		};
+
+		[STAThread]
+		private static int Main(string[] args)
+		{
+			Action<string[]> verb;
+			if (args.Length == 0 || !Verbs.TryGetValue(args[0], out verb))
+			{
+				Console.Error.WriteLine("usage: Examples.exe VERB [ARGS...]; verbs: " + string.Join(", ", Verbs.Keys));
+				return 2;
+			}
+			string[] rest = new string[args.Length - 1];
+			Array.Copy(args, 1, rest, 0, rest.Length);
+			verb(rest);
+			return 0;
+		}
+	}
+}
