@@ -15,6 +15,7 @@ namespace Examples
 			{ "visualize", Part002.Visualize },
 			{ "factory", Part004.Factory },
 			{ "ctx", Part005.Ctx },
+			{ "migrate", Part007.Migrate },
 		};
 
 		[STAThread]
