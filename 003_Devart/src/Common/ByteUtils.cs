@@ -40,8 +40,7 @@ namespace Devart.Common
 
 		public static ulong ReadUInt64BigEndian(byte[] block)
 		{
-			return (ulong)((block[0] << 24 | block[1] << 16 | block[2] << 8 | block[3]) | 
-				(block[4] << 24 | block[5] << 16 | block[6] << 8 | block[7])) & 0xFFFFFFFFFFFFFFFF;
+			return (ulong)ReadUInt32BigEndian(block, 0) << 32 | ReadUInt32BigEndian(block, 4);
 		}
 
 		/// <summary>

@@ -97,9 +97,9 @@ namespace Devart.Data.Oracle.Wizards
 				edNamespace.Text = m_oracleWizard.NameSpace;
 				chkUnderscores.Checked = m_oracleWizard.RemoveUnderscores;
 
-				if (m_oracleWizard.CaseDefinition == NameCase.Lower)
+				if (m_oracleWizard.CaseDefinition == NameCase.Lowercase)
 					rbLower.Checked = true;
-				else if (m_oracleWizard.CaseDefinition == NameCase.Upper)
+				else if (m_oracleWizard.CaseDefinition == NameCase.Uppercase)
 					rbUpper.Checked = true;
 				else if (m_oracleWizard.CaseDefinition == NameCase.Capitalized)
 					rbCapitalized.Checked = true;
@@ -167,9 +167,9 @@ namespace Devart.Data.Oracle.Wizards
 			if (rbCapitalized.Checked)
 				m_oracleWizard.CaseDefinition = NameCase.Capitalized;
 			else if (rbLower.Checked)
-				m_oracleWizard.CaseDefinition = NameCase.Lower;
+				m_oracleWizard.CaseDefinition = NameCase.Lowercase;
 			else if (rbUpper.Checked)
-				m_oracleWizard.CaseDefinition = NameCase.Upper;
+				m_oracleWizard.CaseDefinition = NameCase.Uppercase;
 			else
 				m_oracleWizard.CaseDefinition = NameCase.Unchanged;
 
@@ -179,7 +179,7 @@ namespace Devart.Data.Oracle.Wizards
 			{
 				case 1:
 				{
-					m_oracleWizard.Language = DotNetLanguage.VB;
+					m_oracleWizard.Language = DotNetLanguage.VBNet;
 					break;
 				}
 				case 2:
@@ -205,7 +205,7 @@ namespace Devart.Data.Oracle.Wizards
 			switch	(language)
 			{
 				case DotNetLanguage.CSharp:
-				case DotNetLanguage.VB:
+				case DotNetLanguage.VBNet:
 				case DotNetLanguage.Pascal:
 					pLanguage.Visible = false;
 					break;
@@ -214,7 +214,7 @@ namespace Devart.Data.Oracle.Wizards
 						break;
 			}
 
-			cbLanguage.SelectedIndex = language == DotNetLanguage.Pascal ? 2 : (language == DotNetLanguage.VB ? 1 : 0);
+			cbLanguage.SelectedIndex = language == DotNetLanguage.Pascal ? 2 : (language == DotNetLanguage.VBNet ? 1 : 0);
 		}
 
 		#endregion

@@ -376,7 +376,7 @@ namespace Devart.Data.Oracle.Wizards
             conn.Open();
              
             // TimesTen is rejected before any dictionary query, because it is not supported.
-            if(conn.ServerType == OracleServerType.TimesTen )
+            if(conn.ServerType == OracleServerType.OracleTimesTen )
                throw new NotSupportedException("Oracle TimesTen is not supported.");
 
             DataTable usersTable = conn.GetSchema("users");

@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle.Wizards
         private OracleConnection connection = null;
         private SortedList objectTypes = null;
         private string namespaceName = "";
-        private NameCase nameCase = NameCase.Camel;
+        private NameCase nameCase = NameCase.Capitalized;
         private bool removeUnderscores = true;
         private bool isGenerating = false;
         private IDesignerHost fHost = null;
@@ -320,13 +320,13 @@ namespace Devart.Data.Oracle.Wizards
             }
         }
 
-        private bool IsVsWebSite(EnvDTE.Project project)
+        internal bool IsVsWebSite(EnvDTE.Project project)
         {
             // This GUID identifies a web site project, whose sources go under App_Code.
             return string.Compare(project.Kind, "{E24C65DC-7377-472b-9ABA-BC803B73C61A}", true, CultureInfo.InvariantCulture) == 0;
         }
 
-        private void AddWrapperClassFileToProject(EnvDTE.Project project, string path)
+        internal void AddWrapperClassFileToProject(EnvDTE.Project project, string path)
         {
             EnvDTE.ProjectItem projItem;
             if (IsVsWebSite(project))
@@ -414,7 +414,7 @@ namespace Devart.Data.Oracle.Wizards
                 // In case-insensitive languages, or when not using Camel case, an attribute's
                 // field name and property name would otherwise be the same, so the field gets an
                 // "m" prefix.
-                if (!fCaseSensitive || this.nameCase != NameCase.Camel)
+                if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
                     fieldName = "m" + fieldName;
 
                 // Attributes whose name produces nothing usable get "Property" and "field".
@@ -523,7 +523,7 @@ namespace Devart.Data.Oracle.Wizards
                     // will refer to fields that do not exist. Only the empty-name fallback
                     // differs: here it yields "Field1".
                     fieldName = GetCase(attribute.Name, !fCaseSensitive);
-                    if (!fCaseSensitive || this.nameCase != NameCase.Camel)
+                    if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
                         fieldName = "m" + fieldName;
 
                     int j = 0;
@@ -680,7 +680,7 @@ namespace Devart.Data.Oracle.Wizards
                 {
                     string name = GetCase(attribute.Name, true);
                     fieldName = GetCase(attribute.Name, !fCaseSensitive);
-                    if (!fCaseSensitive || this.nameCase != NameCase.Camel)
+                    if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
                         fieldName = "m" + fieldName;
 
                     int j = 0;
@@ -796,7 +796,7 @@ namespace Devart.Data.Oracle.Wizards
                 {
                     string name = GetCase(attribute.Name, true);
                     fieldName = GetCase(attribute.Name, !fCaseSensitive);
-                    if (!fCaseSensitive || this.nameCase != NameCase.Camel)
+                    if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
                         fieldName = "m" + fieldName;
 
                     int j = 0;
@@ -1245,7 +1245,7 @@ namespace Devart.Data.Oracle.Wizards
         /// non-nullable value types get zero, false or DateTime(0). Everything else, including
         /// every nullable type, gets null.
         /// </summary>
-        private CodeExpression GetDefaultMethodValue(Type type)
+        internal CodeExpression GetDefaultMethodValue(Type type)
         {
             if (type == typeof(string))
                 return new CodePrimitiveExpression("");
@@ -1299,7 +1299,7 @@ namespace Devart.Data.Oracle.Wizards
                     {
                         switch (this.nameCase)
                         {
-                            case NameCase.Camel:
+                            case NameCase.Capitalized:
                                 // Camel rule: a letter is uppercased when it starts the output and
                                 // firstUpper is set, or when it directly follows an underscore
                                 // (lastChar == i - 1); every other letter is lowercased. Example
@@ -1317,7 +1317,7 @@ namespace Devart.Data.Oracle.Wizards
                             case NameCase.Uppercase:
                                 arr[index] = Char.ToUpper(name[i], CultureInfo.InvariantCulture);
                                 break;
-                            case NameCase.NoChange:
+                            case NameCase.Unchanged:
                                 arr[index] = name[i];
                                 break;
                         }
@@ -1478,8 +1478,16 @@ namespace Devart.Data.Oracle.Wizards
 
         private string[] GetProcList(OracleType overType)
         {
+            return GetProcList(overType.SchemaName, overType.TypeName);
+        }
+
+        /// <summary>
+        /// The members of an object type, or the procedures and functions of a package.
+        /// </summary>
+        internal string[] GetProcList(string schemaName, string typeName)
+        {
             // Both the schema and the type name are needed as bind values for the catalog query.
-            if (Utils.IsEmpty(overType.SchemaName) || Utils.IsEmpty(overType.TypeName))
+            if (Utils.IsEmpty(schemaName) || Utils.IsEmpty(typeName))
                 throw new ArgumentException(constNamesIsEmpty);
             // Reads every member of the object type from sys.all_arguments. DISTINCT with
             // NVL(overload, 0) leaves one row per overload, and a non-overloaded member gets 0.
@@ -1489,8 +1497,8 @@ namespace Devart.Data.Oracle.Wizards
             OracleCommand cmd = new OracleCommand(sql, connection);
             // The catalog stores unquoted names, so any quotes taken from the type description are
             // removed before binding.
-            cmd.Parameters.Add(new OracleParameter("owner", OracleUtils.UnQuote(overType.SchemaName)));
-            cmd.Parameters.Add(new OracleParameter("package_name", OracleUtils.UnQuote(overType.TypeName)));
+            cmd.Parameters.Add(new OracleParameter("owner", OracleUtils.UnQuote(schemaName)));
+            cmd.Parameters.Add(new OracleParameter("package_name", OracleUtils.UnQuote(typeName)));
             OracleDataReader reader = cmd.ExecuteReader();
 
             ArrayList list = new ArrayList();
@@ -1519,7 +1527,7 @@ namespace Devart.Data.Oracle.Wizards
             return procNames;
         }
 
-        private string GetClassName(ArrayList classNames, string className, bool ignoreCase)
+        internal string GetClassName(ArrayList classNames, string className, bool ignoreCase)
         {
             string result = className;
             int i = 1;

@@ -1,0 +1,550 @@
+// Stand-in for the IDE's automation model: a solution folder on disk, its projects (each
+// .csproj/.vbproj below it; a folder with a web.config and no project file is a web site), their
+// items, properties and references, open windows. Changes to items and references are written to
+// the project file.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace Ide
+{
+	/// <summary>
+	/// The proxy type of automation objects that are reached as plain objects (Project.Object).
+	/// </summary>
+	public interface IAutomationObject
+	{
+	}
+
+	[StandsFor("_DTE", "DTE2")]
+	public class DteModel
+	{
+		private readonly List<ProjectModel> projects = new List<ProjectModel>();
+
+		public DteModel(string solutionFolder)
+		{
+			FullName = Path.GetFullPath(solutionFolder);
+			foreach (string file in Directory.GetFiles(FullName, "*.*proj", SearchOption.AllDirectories).OrderBy(file => file))
+				if (file.EndsWith(".csproj") || file.EndsWith(".vbproj"))
+					projects.Add(new ProjectModel(this, file, Path.GetDirectoryName(file)));
+			foreach (string config in Directory.GetFiles(FullName, "web.config", SearchOption.AllDirectories).OrderBy(file => file))
+				if (!projects.Any(project => project.Folder == Path.GetDirectoryName(config)))
+					projects.Add(new ProjectModel(this, null, Path.GetDirectoryName(config)));
+			SelectedProject = projects.FirstOrDefault();
+		}
+
+		public EnvDTE.DTE Dte
+		{
+			get { return Dispatcher.For<EnvDTE.DTE>(this); }
+		}
+
+		public string FullName { get; private set; }
+
+		public IList<ProjectModel> AllProjects
+		{
+			get { return projects; }
+		}
+
+		/// <summary>
+		/// The project selected in the solution explorer.
+		/// </summary>
+		public ProjectModel SelectedProject { get; set; }
+
+		public WindowModel ActiveWindow { get; set; }
+
+		public object ActiveSolutionProjects
+		{
+			get { return SelectedProject == null ? new object[0] : new object[] { SelectedProject.Proxy }; }
+		}
+
+		public SolutionModel Solution
+		{
+			get { return new SolutionModel(this); }
+		}
+
+		public ProjectModel Project(string name)
+		{
+			return projects.First(project => project.Name == name);
+		}
+	}
+
+	public class SolutionModel
+	{
+		private readonly DteModel dte;
+
+		public SolutionModel(DteModel dte)
+		{
+			this.dte = dte;
+		}
+
+		public string FullName
+		{
+			get { return dte.FullName; }
+		}
+
+		public CollectionModel Projects
+		{
+			get { return new CollectionModel(typeof(EnvDTE.Project), dte.AllProjects.Cast<object>()); }
+		}
+	}
+
+	/// <summary>
+	/// An IDE collection: items by 1-based position or by name, enumerated as IDE objects.
+	/// </summary>
+	public class CollectionModel
+	{
+		private readonly Type itemType;
+		private readonly List<object> items;
+
+		public CollectionModel(Type itemType, IEnumerable<object> items)
+		{
+			this.itemType = itemType;
+			this.items = items.ToList();
+		}
+
+		public int Count
+		{
+			get { return items.Count; }
+		}
+
+		public object Item(object index)
+		{
+			string name = index as string;
+			object item = name != null
+				? items.FirstOrDefault(candidate => (string)candidate.GetType().GetProperty("Name").GetValue(candidate, null) == name)
+				: Convert.ToInt32(index) >= 1 && Convert.ToInt32(index) <= items.Count ? items[Convert.ToInt32(index) - 1] : null;
+			if (item == null)
+				throw new ArgumentException("The parameter is incorrect: " + index);
+			return item;
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return items.Select(item => Dispatcher.For(itemType, item)).ToList().GetEnumerator();
+		}
+	}
+
+	public class ProjectModel
+	{
+		private const string WebSiteKind = "{E24C65DC-7377-472b-9ABA-BC803B73C61A}";
+		private readonly DteModel dte;
+
+		public ProjectModel(DteModel dte, string file, string folder)
+		{
+			this.dte = dte;
+			File = file;
+			Folder = folder;
+		}
+
+		public string File { get; private set; }
+
+		public string Folder { get; private set; }
+
+		public EnvDTE.Project Proxy
+		{
+			get { return Dispatcher.For<EnvDTE.Project>(this); }
+		}
+
+		public string Name
+		{
+			get { return File == null ? Path.GetFileName(Folder) : Path.GetFileNameWithoutExtension(File); }
+		}
+
+		public string Kind
+		{
+			get
+			{
+				if (File == null)
+					return WebSiteKind;
+				return File.EndsWith(".vbproj") ? "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}" : "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
+			}
+		}
+
+		public string FullName
+		{
+			get { return File ?? Folder; }
+		}
+
+		public string UniqueName
+		{
+			get { return FullName.Substring(dte.FullName.Length).TrimStart(Path.DirectorySeparatorChar); }
+		}
+
+		public EnvDTE.DTE DTE
+		{
+			get { return dte.Dte; }
+		}
+
+		public string RootNamespace
+		{
+			get
+			{
+				XElement element = File == null ? null : Load().Descendants().FirstOrDefault(candidate => candidate.Name.LocalName == "RootNamespace");
+				return element == null ? Name : element.Value;
+			}
+		}
+
+		public PropertiesModel Properties
+		{
+			get { return new PropertiesModel(this); }
+		}
+
+		public object Object
+		{
+			get
+			{
+				if (File == null)
+					return Dispatcher.For<IAutomationObject>(new WebSiteModel(this));
+				return Dispatcher.For<VSLangProj.VSProject>(new VsProjectModel(this));
+			}
+		}
+
+		public ProjectItemsModel ProjectItems
+		{
+			get { return new ProjectItemsModel(this, Folder); }
+		}
+
+		/// <summary>
+		/// Adds an item to the project file, once; an SDK-style project takes its sources from the
+		/// folder, so sources are not listed there.
+		/// </summary>
+		internal void AddItem(string itemType, string include)
+		{
+			if (File == null)
+				return;
+			XDocument document = Load();
+			XNamespace ns = document.Root.Name.Namespace;
+			if ((itemType == "Compile" && document.Root.Attribute("Sdk") != null)
+				|| document.Root.Elements(ns + "ItemGroup").Elements(ns + itemType).Any(item => (string)item.Attribute("Include") == include))
+				return;
+			document.Root.Add(new XElement(ns + "ItemGroup", new XElement(ns + itemType, new XAttribute("Include", include))));
+			document.Save(File);
+		}
+
+		internal IEnumerable<string> Items(string itemType)
+		{
+			if (File == null)
+				return new string[0];
+			return Load().Descendants().Where(item => item.Name.LocalName == itemType).Select(item => (string)item.Attribute("Include"));
+		}
+
+		private XDocument Load()
+		{
+			return XDocument.Load(File);
+		}
+	}
+
+	public class PropertiesModel
+	{
+		private readonly ProjectModel project;
+
+		public PropertiesModel(ProjectModel project)
+		{
+			this.project = project;
+		}
+
+		public PropertyModel Item(object index)
+		{
+			switch ((string)index)
+			{
+				case "FullPath":
+					return new PropertyModel("FullPath", project.Folder + Path.DirectorySeparatorChar);
+				case "RootNamespace":
+				case "DefaultNamespace":
+					return new PropertyModel((string)index, project.RootNamespace);
+				case "AssemblyName":
+					return new PropertyModel("AssemblyName", project.Name);
+				default:
+					throw new ArgumentException("Invalid property: " + index);
+			}
+		}
+	}
+
+	public class PropertyModel
+	{
+		public PropertyModel(string name, object value)
+		{
+			Name = name;
+			Value = value;
+		}
+
+		public string Name { get; private set; }
+
+		public object Value { get; set; }
+	}
+
+	/// <summary>
+	/// The files and folders of a project folder (or of a folder in it), bin and obj left out.
+	/// </summary>
+	public class ProjectItemsModel
+	{
+		private readonly ProjectModel project;
+		private readonly string folder;
+
+		public ProjectItemsModel(ProjectModel project, string folder)
+		{
+			this.project = project;
+			this.folder = folder;
+		}
+
+		private List<object> All
+		{
+			get
+			{
+				if (!Directory.Exists(folder))
+					return new List<object>();
+				return Directory.GetFileSystemEntries(folder).Where(path => path != project.File && Path.GetFileName(path) != "bin" && Path.GetFileName(path) != "obj")
+					.OrderBy(path => path).Select(path => (object)new ProjectItemModel(project, path)).ToList();
+			}
+		}
+
+		public int Count
+		{
+			get { return All.Count; }
+		}
+
+		public object Item(object index)
+		{
+			return new CollectionModel(typeof(EnvDTE.ProjectItem), All).Item(index);
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return new CollectionModel(typeof(EnvDTE.ProjectItem), All).GetEnumerator();
+		}
+
+		public EnvDTE.Project ContainingProject
+		{
+			get { return project.Proxy; }
+		}
+
+		public ProjectItemModel AddFromFile(string fileName)
+		{
+			project.AddItem("Compile", RelativePath(fileName));
+			return new ProjectItemModel(project, Path.GetFullPath(fileName));
+		}
+
+		public ProjectItemModel AddFolder(string name, string kind)
+		{
+			string path = Path.Combine(folder, name);
+			Directory.CreateDirectory(path);
+			return new ProjectItemModel(project, path);
+		}
+
+		private string RelativePath(string fileName)
+		{
+			return Path.GetFullPath(fileName).Substring(project.Folder.Length + 1).Replace('/', '\\');
+		}
+	}
+
+	public class ProjectItemModel
+	{
+		private readonly ProjectModel project;
+
+		public ProjectItemModel(ProjectModel project, string path)
+		{
+			this.project = project;
+			FullPath = path;
+		}
+
+		public string FullPath { get; private set; }
+
+		public string Name
+		{
+			get { return Path.GetFileName(FullPath); }
+		}
+
+		public string Kind
+		{
+			get { return Directory.Exists(FullPath) ? "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}" : "{6BB5F8EE-4483-11D3-8BCF-00C04F8EC28C}"; }
+		}
+
+		public short FileCount
+		{
+			get { return 1; }
+		}
+
+		public string get_FileNames(short index)
+		{
+			return FullPath;
+		}
+
+		public EnvDTE.Project ContainingProject
+		{
+			get { return project.Proxy; }
+		}
+
+		public ProjectItemsModel Collection
+		{
+			get { return new ProjectItemsModel(project, Path.GetDirectoryName(FullPath)); }
+		}
+
+		public ProjectItemsModel ProjectItems
+		{
+			get { return new ProjectItemsModel(project, FullPath); }
+		}
+
+		public WindowModel Open(string viewKind)
+		{
+			return new WindowModel(this);
+		}
+	}
+
+	public class WindowModel
+	{
+		public WindowModel(ProjectItemModel item)
+		{
+			ProjectItem = item;
+		}
+
+		public ProjectItemModel ProjectItem { get; private set; }
+
+		public string Caption
+		{
+			get { return ProjectItem.Name; }
+		}
+
+		public object Object
+		{
+			get { return null; }
+		}
+
+		public void Activate()
+		{
+			DteModel dte = (DteModel)Dispatcher.ModelOf(ProjectItem.ContainingProject.DTE);
+			dte.ActiveWindow = this;
+		}
+	}
+
+	public class VsProjectModel
+	{
+		private readonly ProjectModel project;
+
+		public VsProjectModel(ProjectModel project)
+		{
+			this.project = project;
+		}
+
+		public EnvDTE.Project Project
+		{
+			get { return project.Proxy; }
+		}
+
+		public ReferencesModel References
+		{
+			get { return new ReferencesModel(project); }
+		}
+	}
+
+	public class ReferencesModel
+	{
+		private readonly ProjectModel project;
+
+		public ReferencesModel(ProjectModel project)
+		{
+			this.project = project;
+		}
+
+		private List<object> All
+		{
+			get { return project.Items("Reference").Select(name => (object)new ReferenceModel(name)).ToList(); }
+		}
+
+		public int Count
+		{
+			get { return All.Count; }
+		}
+
+		public object Item(object index)
+		{
+			return new CollectionModel(typeof(VSLangProj.Reference), All).Item(index);
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return new CollectionModel(typeof(VSLangProj.Reference), All).GetEnumerator();
+		}
+
+		public ReferenceModel Add(string bstrPath)
+		{
+			project.AddItem("Reference", bstrPath);
+			return new ReferenceModel(bstrPath);
+		}
+	}
+
+	public class ReferenceModel
+	{
+		public ReferenceModel(string name)
+		{
+			Name = name;
+		}
+
+		public string Name { get; private set; }
+
+		public string Identity
+		{
+			get { return Name; }
+		}
+	}
+
+	/// <summary>
+	/// A web site project's automation object: its top-level items, which App_Code is among.
+	/// </summary>
+	[StandsFor("IWebSiteProject", "VSWebSite")]
+	public class WebSiteModel
+	{
+		private readonly ProjectModel project;
+
+		public WebSiteModel(ProjectModel project)
+		{
+			this.project = project;
+		}
+
+		public WebSiteItemsModel ProjectItems
+		{
+			get { return new WebSiteItemsModel(project); }
+		}
+	}
+
+	public class WebSiteItemsModel
+	{
+		private readonly ProjectModel project;
+
+		public WebSiteItemsModel(ProjectModel project)
+		{
+			this.project = project;
+		}
+
+		public int Count
+		{
+			get { return project.ProjectItems.Count; }
+		}
+
+		public WebSiteItemModel Item(int index)
+		{
+			return new WebSiteItemModel((ProjectItemModel)project.ProjectItems.Item(index));
+		}
+
+		public ProjectItemModel AddFolder(string name)
+		{
+			return project.ProjectItems.AddFolder(name, null);
+		}
+	}
+
+	public class WebSiteItemModel
+	{
+		private readonly ProjectItemModel item;
+
+		public WebSiteItemModel(ProjectItemModel item)
+		{
+			this.item = item;
+		}
+
+		public EnvDTE.ProjectItem ProjectItem
+		{
+			get { return Dispatcher.For<EnvDTE.ProjectItem>(item); }
+		}
+	}
+}

@@ -1,0 +1,12 @@
+-- Stand-in for an Oracle server's data dictionary: plain tables named after the dictionary views
+-- that the design-time code queries. A sample schema fills them; the stand-in attaches the same
+-- file as "sys", so both sys.all_types and all_types resolve.
+CREATE TABLE all_users (username TEXT NOT NULL, user_id INTEGER, created TEXT);
+CREATE TABLE all_objects (owner TEXT NOT NULL, object_name TEXT NOT NULL, object_type TEXT NOT NULL, status TEXT DEFAULT 'VALID');
+CREATE TABLE all_types (owner TEXT NOT NULL, type_name TEXT NOT NULL, typecode TEXT NOT NULL, incomplete TEXT DEFAULT 'NO');
+CREATE TABLE all_coll_types (owner TEXT NOT NULL, type_name TEXT NOT NULL, coll_type TEXT NOT NULL, elem_type_owner TEXT, elem_type_name TEXT);
+CREATE TABLE all_type_attrs (owner TEXT NOT NULL, type_name TEXT NOT NULL, attr_name TEXT NOT NULL, attr_type_mod TEXT,
+  attr_type_owner TEXT, attr_type_name TEXT, length INTEGER, precision INTEGER, scale INTEGER, attr_no INTEGER);
+CREATE TABLE all_arguments (owner TEXT NOT NULL, object_name TEXT NOT NULL, package_name TEXT, overload TEXT, argument_name TEXT,
+  position INTEGER, data_level INTEGER DEFAULT 0, data_type TEXT, in_out TEXT DEFAULT 'IN', data_length INTEGER, data_precision INTEGER,
+  data_scale INTEGER, type_owner TEXT, type_name TEXT);
