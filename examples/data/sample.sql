@@ -45,3 +45,62 @@ INSERT INTO all_arguments (owner, object_name, package_name, overload, argument_
   ('HR', 'RAISE_SALARY', 'EMP_PKG', NULL, 'P_ID', 1, 'NUMBER', 'IN', 22, 10, 0, NULL, NULL),
   ('HR', 'RAISE_SALARY', 'EMP_PKG', NULL, 'P_AMOUNT', 2, 'NUMBER', 'IN/OUT', 22, 8, 2, NULL, NULL),
   ('HR', 'RESET_ALL', 'EMP_PKG', NULL, NULL, 1, NULL, 'IN', NULL, NULL, NULL, NULL, NULL);
+
+-- Tables: HR.DEPARTMENTS, HR.EMPLOYEES (a self reference, a composite index, a unique index and a
+-- function-based index), HR.JOB_HISTORY (a composite key), SCOTT.DEPT.
+INSERT INTO all_objects (owner, object_name, object_type) VALUES
+  ('HR', 'DEPARTMENTS', 'TABLE'), ('HR', 'EMPLOYEES', 'TABLE'), ('HR', 'JOB_HISTORY', 'TABLE'), ('SCOTT', 'DEPT', 'TABLE');
+INSERT INTO all_tables VALUES ('HR', 'DEPARTMENTS'), ('HR', 'EMPLOYEES'), ('HR', 'JOB_HISTORY'), ('SCOTT', 'DEPT');
+INSERT INTO all_tab_columns (owner, table_name, column_name, column_id, data_type, data_length, data_precision, data_scale, char_length, nullable, data_default) VALUES
+  ('HR', 'DEPARTMENTS', 'DEPARTMENT_ID', 1, 'NUMBER', 22, 4, 0, 0, 'N', NULL),
+  ('HR', 'DEPARTMENTS', 'DEPARTMENT_NAME', 2, 'VARCHAR2', 30, NULL, NULL, 30, 'N', NULL),
+  ('HR', 'DEPARTMENTS', 'LOCATION', 3, 'VARCHAR2', 40, NULL, NULL, 40, 'Y', '''HQ'''),
+  ('HR', 'EMPLOYEES', 'EMPLOYEE_ID', 1, 'NUMBER', 22, 6, 0, 0, 'N', NULL),
+  ('HR', 'EMPLOYEES', 'FIRST_NAME', 2, 'VARCHAR2', 20, NULL, NULL, 20, 'Y', NULL),
+  ('HR', 'EMPLOYEES', 'LAST_NAME', 3, 'NVARCHAR2', 50, NULL, NULL, 25, 'N', NULL),
+  ('HR', 'EMPLOYEES', 'EMAIL', 4, 'VARCHAR2', 25, NULL, NULL, 25, 'N', NULL),
+  ('HR', 'EMPLOYEES', 'SALARY', 5, 'NUMBER', 22, 8, 2, 0, 'Y', NULL),
+  ('HR', 'EMPLOYEES', 'HIRE_DATE', 6, 'DATE', 7, NULL, NULL, 0, 'N', 'SYSDATE'),
+  ('HR', 'EMPLOYEES', 'DEPARTMENT_ID', 7, 'NUMBER', 22, 4, 0, 0, 'Y', NULL),
+  ('HR', 'EMPLOYEES', 'MANAGER_ID', 8, 'NUMBER', 22, 6, 0, 0, 'Y', NULL),
+  ('HR', 'EMPLOYEES', 'PHOTO', 9, 'RAW', 2000, NULL, NULL, 0, 'Y', NULL),
+  ('HR', 'JOB_HISTORY', 'EMPLOYEE_ID', 1, 'NUMBER', 22, 6, 0, 0, 'N', NULL),
+  ('HR', 'JOB_HISTORY', 'START_DATE', 2, 'DATE', 7, NULL, NULL, 0, 'N', NULL),
+  ('HR', 'JOB_HISTORY', 'END_DATE', 3, 'DATE', 7, NULL, NULL, 0, 'Y', NULL),
+  ('SCOTT', 'DEPT', 'DEPTNO', 1, 'NUMBER', 22, 2, 0, 0, 'N', NULL),
+  ('SCOTT', 'DEPT', 'DNAME', 2, 'VARCHAR2', 14, NULL, NULL, 14, 'Y', NULL);
+INSERT INTO all_constraints VALUES
+  ('HR', 'DEPT_ID_PK', 'P', 'DEPARTMENTS', NULL, NULL, NULL, 'HR', 'DEPT_ID_PK'),
+  ('HR', 'EMP_EMP_ID_PK', 'P', 'EMPLOYEES', NULL, NULL, NULL, 'HR', 'EMP_EMP_ID_PK'),
+  ('HR', 'JHIST_PK', 'P', 'JOB_HISTORY', NULL, NULL, NULL, 'HR', 'JHIST_PK'),
+  ('HR', 'EMP_DEPT_FK', 'R', 'EMPLOYEES', 'HR', 'DEPT_ID_PK', 'SET NULL', NULL, NULL),
+  ('HR', 'EMP_MANAGER_FK', 'R', 'EMPLOYEES', 'HR', 'EMP_EMP_ID_PK', 'NO ACTION', NULL, NULL),
+  ('HR', 'JHIST_EMP_FK', 'R', 'JOB_HISTORY', 'HR', 'EMP_EMP_ID_PK', 'CASCADE', NULL, NULL),
+  ('SCOTT', 'PK_DEPT', 'P', 'DEPT', NULL, NULL, NULL, 'SCOTT', 'PK_DEPT');
+INSERT INTO all_cons_columns VALUES
+  ('HR', 'DEPT_ID_PK', 'DEPARTMENTS', 'DEPARTMENT_ID', 1),
+  ('HR', 'EMP_EMP_ID_PK', 'EMPLOYEES', 'EMPLOYEE_ID', 1),
+  ('HR', 'JHIST_PK', 'JOB_HISTORY', 'EMPLOYEE_ID', 1),
+  ('HR', 'JHIST_PK', 'JOB_HISTORY', 'START_DATE', 2),
+  ('HR', 'EMP_DEPT_FK', 'EMPLOYEES', 'DEPARTMENT_ID', 1),
+  ('HR', 'EMP_MANAGER_FK', 'EMPLOYEES', 'MANAGER_ID', 1),
+  ('HR', 'JHIST_EMP_FK', 'JOB_HISTORY', 'EMPLOYEE_ID', 1),
+  ('SCOTT', 'PK_DEPT', 'DEPT', 'DEPTNO', 1);
+INSERT INTO all_indexes (owner, index_name, index_type, table_owner, table_name, uniqueness) VALUES
+  ('HR', 'DEPT_ID_PK', 'NORMAL', 'HR', 'DEPARTMENTS', 'UNIQUE'),
+  ('HR', 'EMP_EMP_ID_PK', 'NORMAL', 'HR', 'EMPLOYEES', 'UNIQUE'),
+  ('HR', 'EMP_EMAIL_UK', 'NORMAL', 'HR', 'EMPLOYEES', 'UNIQUE'),
+  ('HR', 'EMP_NAME_IX', 'NORMAL', 'HR', 'EMPLOYEES', 'NONUNIQUE'),
+  ('HR', 'EMP_UPPER_NAME_IX', 'FUNCTION-BASED NORMAL', 'HR', 'EMPLOYEES', 'NONUNIQUE'),
+  ('HR', 'JHIST_PK', 'NORMAL', 'HR', 'JOB_HISTORY', 'UNIQUE'),
+  ('SCOTT', 'PK_DEPT', 'NORMAL', 'SCOTT', 'DEPT', 'UNIQUE');
+INSERT INTO all_ind_columns (index_owner, index_name, table_owner, table_name, column_name, column_position) VALUES
+  ('HR', 'DEPT_ID_PK', 'HR', 'DEPARTMENTS', 'DEPARTMENT_ID', 1),
+  ('HR', 'EMP_EMP_ID_PK', 'HR', 'EMPLOYEES', 'EMPLOYEE_ID', 1),
+  ('HR', 'EMP_EMAIL_UK', 'HR', 'EMPLOYEES', 'EMAIL', 1),
+  ('HR', 'EMP_NAME_IX', 'HR', 'EMPLOYEES', 'LAST_NAME', 1),
+  ('HR', 'EMP_NAME_IX', 'HR', 'EMPLOYEES', 'FIRST_NAME', 2),
+  ('HR', 'EMP_UPPER_NAME_IX', 'HR', 'EMPLOYEES', 'SYS_NC00010$', 1),
+  ('HR', 'JHIST_PK', 'HR', 'JOB_HISTORY', 'EMPLOYEE_ID', 1),
+  ('HR', 'JHIST_PK', 'HR', 'JOB_HISTORY', 'START_DATE', 2),
+  ('SCOTT', 'PK_DEPT', 'SCOTT', 'DEPT', 'DEPTNO', 1);

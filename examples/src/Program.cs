@@ -19,6 +19,7 @@ namespace Examples
 			{ "package-wizard", Part003.PackageWizard },
 			{ "factory", Part004.Factory },
 			{ "ctx", Part005.Ctx },
+			{ "reverse", Part006.Reverse },
 			{ "migrate", Part007.Migrate },
 		};
 

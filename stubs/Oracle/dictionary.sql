@@ -10,3 +10,13 @@ CREATE TABLE all_type_attrs (owner TEXT NOT NULL, type_name TEXT NOT NULL, attr_
 CREATE TABLE all_arguments (owner TEXT NOT NULL, object_name TEXT NOT NULL, package_name TEXT, overload TEXT, argument_name TEXT,
   position INTEGER, data_level INTEGER DEFAULT 0, data_type TEXT, in_out TEXT DEFAULT 'IN', data_length INTEGER, data_precision INTEGER,
   data_scale INTEGER, type_owner TEXT, type_name TEXT);
+CREATE TABLE all_tables (owner TEXT NOT NULL, table_name TEXT NOT NULL);
+CREATE TABLE all_tab_columns (owner TEXT NOT NULL, table_name TEXT NOT NULL, column_name TEXT NOT NULL, column_id INTEGER,
+  data_type TEXT, data_length INTEGER, data_precision INTEGER, data_scale INTEGER, char_length INTEGER, nullable TEXT DEFAULT 'Y', data_default TEXT);
+CREATE TABLE all_constraints (owner TEXT NOT NULL, constraint_name TEXT NOT NULL, constraint_type TEXT NOT NULL, table_name TEXT NOT NULL,
+  r_owner TEXT, r_constraint_name TEXT, delete_rule TEXT, index_owner TEXT, index_name TEXT);
+CREATE TABLE all_cons_columns (owner TEXT NOT NULL, constraint_name TEXT NOT NULL, table_name TEXT NOT NULL, column_name TEXT NOT NULL, position INTEGER);
+CREATE TABLE all_indexes (owner TEXT NOT NULL, index_name TEXT NOT NULL, index_type TEXT DEFAULT 'NORMAL', table_owner TEXT NOT NULL,
+  table_name TEXT NOT NULL, uniqueness TEXT DEFAULT 'NONUNIQUE');
+CREATE TABLE all_ind_columns (index_owner TEXT NOT NULL, index_name TEXT NOT NULL, table_owner TEXT NOT NULL, table_name TEXT NOT NULL,
+  column_name TEXT NOT NULL, column_position INTEGER, descend TEXT DEFAULT 'ASC');
