@@ -104,3 +104,24 @@ INSERT INTO all_ind_columns (index_owner, index_name, table_owner, table_name, c
   ('HR', 'JHIST_PK', 'HR', 'JOB_HISTORY', 'EMPLOYEE_ID', 1),
   ('HR', 'JHIST_PK', 'HR', 'JOB_HISTORY', 'START_DATE', 2),
   ('SCOTT', 'PK_DEPT', 'SCOTT', 'DEPT', 'DEPTNO', 1);
+
+-- Standalone routines (LIST_COLUMNS returns a cursor, REFRESH_STATS has no arguments), an
+-- overloaded package member, and a view.
+INSERT INTO all_objects (owner, object_name, object_type, object_id) VALUES
+  ('HR', 'LIST_COLUMNS', 'PROCEDURE', 201), ('HR', 'NEXT_EMPLOYEE_ID', 'FUNCTION', 202), ('HR', 'REFRESH_STATS', 'PROCEDURE', 203),
+  ('HR', 'EMP_DETAILS_VIEW', 'VIEW', 204);
+INSERT INTO all_arguments (owner, object_name, package_name, overload, argument_name, position, data_type, in_out, data_length, object_id) VALUES
+  ('HR', 'LIST_COLUMNS', NULL, NULL, 'P_TABLE', 1, 'VARCHAR2', 'IN', NULL, 201),
+  ('HR', 'LIST_COLUMNS', NULL, NULL, 'P_CURSOR', 2, 'REF CURSOR', 'OUT', NULL, 201),
+  ('HR', 'NEXT_EMPLOYEE_ID', NULL, NULL, NULL, 0, 'NUMBER', 'OUT', 22, 202),
+  ('HR', 'FIND_EMPLOYEE', 'EMP_PKG', '1', 'P_ID', 1, 'NUMBER', 'IN', 22, NULL),
+  ('HR', 'FIND_EMPLOYEE', 'EMP_PKG', '1', 'P_CURSOR', 2, 'REF CURSOR', 'OUT', NULL, NULL),
+  ('HR', 'FIND_EMPLOYEE', 'EMP_PKG', '2', 'P_NAME', 1, 'VARCHAR2', 'IN', NULL, NULL),
+  ('HR', 'FIND_EMPLOYEE', 'EMP_PKG', '2', 'P_CURSOR', 2, 'REF CURSOR', 'OUT', NULL, NULL);
+INSERT INTO stub_procedure_cursors VALUES
+  ('HR', NULL, 'LIST_COLUMNS', 'SELECT column_name, column_id, data_type FROM all_tab_columns WHERE owner = ''HR'' AND table_name = :P_TABLE ORDER BY column_id');
+INSERT INTO all_views VALUES ('HR', 'EMP_DETAILS_VIEW', 'SELECT e.employee_id, e.last_name, d.department_name FROM employees e JOIN departments d USING (department_id)');
+INSERT INTO all_tab_columns (owner, table_name, column_name, column_id, data_type, data_length, data_precision, data_scale, char_length, nullable) VALUES
+  ('HR', 'EMP_DETAILS_VIEW', 'EMPLOYEE_ID', 1, 'NUMBER', 22, 6, 0, 0, 'N'),
+  ('HR', 'EMP_DETAILS_VIEW', 'LAST_NAME', 2, 'NVARCHAR2', 50, NULL, NULL, 25, 'N'),
+  ('HR', 'EMP_DETAILS_VIEW', 'DEPARTMENT_NAME', 3, 'VARCHAR2', 30, NULL, NULL, 30, 'N');

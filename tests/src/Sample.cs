@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Devart.Common.Design;
 using Devart.Data.Oracle;
 using Ide;
+using Microsoft.Win32;
 
 namespace Tests
 {
@@ -52,6 +53,20 @@ namespace Tests
 			string projectName;
 			VsIdeProject.GetCurrentProject((EnvDTE._DTE)ide.Dte, out host, out project, out projectName);
 			return project;
+		}
+
+		/// <summary>
+		/// Removes what the design-time tools and the tests keep in the registry; the database
+		/// tools count as installed unless a test says otherwise.
+		/// </summary>
+		public static void ResetRegistry(bool toolsInstalled = true)
+		{
+			Registry.CurrentUser.DeleteSubKeyTree(@"Software\Devart", false);
+			foreach (string key in new[] { @"SOFTWARE\Devart", @"SOFTWARE\Microsoft\Help", @"SOFTWARE\Microsoft\MSHelp", @"SOFTWARE\Classes\htmlfile",
+				@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\dotConnect for Oracle 9.6 Trial_is1" })
+				Registry.LocalMachine.DeleteSubKeyTree(key, false);
+			if (toolsInstalled)
+				Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Devart\DbTools\Oracle").Close();
 		}
 
 		public static void Write(string path, string text)

@@ -9,8 +9,8 @@ using System.Windows.Forms;
 namespace Tests
 {
 	/// <summary>
-	/// Runs code that shows a modal window, reads the first open form that the probe answers for,
-	/// then closes it.
+	/// Runs code that shows a modal window, reads (or works) the first open form that the probe
+	/// answers for, then closes it if it is still open.
 	/// </summary>
 	internal static class WinFormsDriver
 	{
@@ -27,7 +27,8 @@ namespace Tests
 					{
 						seen = text;
 						timer.Stop();
-						form.Close();
+						if (form.Visible)
+							form.Close();
 						return;
 					}
 				}

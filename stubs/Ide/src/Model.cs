@@ -5,9 +5,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms.Design;
 using System.Xml.Linq;
+using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Ide
 {
@@ -18,10 +21,11 @@ namespace Ide
 	{
 	}
 
-	[StandsFor("_DTE", "DTE2")]
+	[StandsFor("_DTE", "DTE2", "IComServiceProvider")]
 	public class DteModel
 	{
 		private readonly List<ProjectModel> projects = new List<ProjectModel>();
+		private readonly ServiceContainer services = new ServiceContainer();
 
 		public DteModel(string solutionFolder)
 		{
@@ -33,6 +37,74 @@ namespace Ide
 				if (!projects.Any(project => project.Folder == Path.GetDirectoryName(config)))
 					projects.Add(new ProjectModel(this, null, Path.GetDirectoryName(config)));
 			SelectedProject = projects.FirstOrDefault();
+			Shell = new ShellModel();
+			UIShell = new UIShellModel();
+			Toolbox = new ToolboxModel();
+			Help = new HelpModel();
+			BuildEvents = new BuildEventsModel();
+			CommandLineArguments = "";
+			services.AddService(typeof(EnvDTE.DTE), Dte);
+			services.AddService(typeof(IVsShell), Dispatcher.For<IVsShell>(Shell));
+			services.AddService(typeof(IUIService), Dispatcher.For<IUIService>(new UIServiceModel()));
+		}
+
+		/// <summary>
+		/// The IDE's services, which a package is sited on.
+		/// </summary>
+		public IServiceProvider Services
+		{
+			get { return services; }
+		}
+
+		public ShellModel Shell { get; private set; }
+
+		public UIShellModel UIShell { get; private set; }
+
+		public ToolboxModel Toolbox { get; private set; }
+
+		public HelpModel Help { get; private set; }
+
+		public BuildEventsModel BuildEvents { get; private set; }
+
+		public string Version
+		{
+			get { return "17.0"; }
+		}
+
+		public EnvDTE.vsIDEMode Mode
+		{
+			get { return EnvDTE.vsIDEMode.vsIDEModeDesign; }
+		}
+
+		public string CommandLineArguments { get; set; }
+
+		public DocumentModel ActiveDocument
+		{
+			get { return ActiveWindow == null ? null : ActiveWindow.Document; }
+		}
+
+		public DteModel Events
+		{
+			get { return this; }
+		}
+
+		public object GetObject(string name)
+		{
+			if (name != "Help")
+				throw new ArgumentException("No automation object named " + name + ".");
+			return Dispatcher.For<Microsoft.VisualStudio.Help.Interop.IHelp>(Help);
+		}
+
+		/// <summary>
+		/// The IDE's services reached through its automation object, by interface GUID.
+		/// </summary>
+		public object QueryService(ref Guid guidService, ref Guid riid)
+		{
+			if (guidService == typeof(IVsUIShell).GUID)
+				return Dispatcher.For<IVsUIShell>(UIShell);
+			if (guidService == typeof(System.Drawing.Design.IToolboxService).GUID)
+				return Dispatcher.For<System.Drawing.Design.IToolboxService>(Toolbox);
+			return null;
 		}
 
 		public EnvDTE.DTE Dte
@@ -177,6 +249,14 @@ namespace Ide
 			get { return dte.Dte; }
 		}
 
+		/// <summary>
+		/// A web site keeps no project globals.
+		/// </summary>
+		public object Globals
+		{
+			get { return File == null ? null : this; }
+		}
+
 		public string RootNamespace
 		{
 			get
@@ -210,7 +290,7 @@ namespace Ide
 		/// Adds an item to the project file, once; an SDK-style project takes its sources from the
 		/// folder, so sources are not listed there.
 		/// </summary>
-		internal void AddItem(string itemType, string include)
+		public void AddItem(string itemType, string include)
 		{
 			if (File == null)
 				return;
@@ -221,6 +301,26 @@ namespace Ide
 				return;
 			document.Root.Add(new XElement(ns + "ItemGroup", new XElement(ns + itemType, new XAttribute("Include", include))));
 			document.Save(File);
+		}
+
+		internal string RelativePath(string fileName)
+		{
+			return Path.GetFullPath(fileName).Substring(Folder.Length + 1).Replace('/', '\\');
+		}
+
+		/// <summary>
+		/// Makes the item an embedded resource (build action 3), in place of how it was listed.
+		/// </summary>
+		internal void SetBuildAction(string path, int buildAction)
+		{
+			if (File == null || buildAction != 3)
+				return;
+			string include = RelativePath(path);
+			XDocument document = Load();
+			document.Root.Descendants().Where(item => (string)item.Attribute("Include") == include).Remove();
+			document.Root.Elements().Where(group => group.Name.LocalName == "ItemGroup" && !group.HasElements).Remove();
+			document.Save(File);
+			AddItem("EmbeddedResource", include);
 		}
 
 		internal IEnumerable<string> Items(string itemType)
@@ -245,8 +345,17 @@ namespace Ide
 			this.project = project;
 		}
 
+		private static readonly string[] Names = { "FullPath", "RootNamespace", "DefaultNamespace", "AssemblyName" };
+
+		public int Count
+		{
+			get { return Names.Length; }
+		}
+
 		public PropertyModel Item(object index)
 		{
+			if (!(index is string))
+				index = Names[Convert.ToInt32(index) - 1];
 			switch ((string)index)
 			{
 				case "FullPath":
@@ -322,7 +431,7 @@ namespace Ide
 
 		public ProjectItemModel AddFromFile(string fileName)
 		{
-			project.AddItem("Compile", RelativePath(fileName));
+			project.AddItem(fileName.EndsWith(".cs") || fileName.EndsWith(".vb") ? "Compile" : "None", RelativePath(fileName));
 			return new ProjectItemModel(project, Path.GetFullPath(fileName));
 		}
 
@@ -335,7 +444,7 @@ namespace Ide
 
 		private string RelativePath(string fileName)
 		{
-			return Path.GetFullPath(fileName).Substring(project.Folder.Length + 1).Replace('/', '\\');
+			return project.RelativePath(fileName);
 		}
 	}
 
@@ -390,6 +499,41 @@ namespace Ide
 		{
 			return new WindowModel(this);
 		}
+
+		public CollectionModel Properties
+		{
+			get
+			{
+				return new CollectionModel(typeof(EnvDTE.Property), new object[]
+				{
+					new PropertyModel("FullPath", FullPath + (Directory.Exists(FullPath) ? Path.DirectorySeparatorChar.ToString() : "")),
+					new BuildActionModel(project, FullPath)
+				});
+			}
+		}
+	}
+
+	public class BuildActionModel
+	{
+		private readonly ProjectModel project;
+		private readonly string path;
+
+		public BuildActionModel(ProjectModel project, string path)
+		{
+			this.project = project;
+			this.path = path;
+		}
+
+		public string Name
+		{
+			get { return "BuildAction"; }
+		}
+
+		public object Value
+		{
+			get { return project.Items("EmbeddedResource").Contains(project.RelativePath(path)) ? 3 : 1; }
+			set { project.SetBuildAction(path, Convert.ToInt32(value)); }
+		}
 	}
 
 	public class WindowModel
@@ -411,10 +555,30 @@ namespace Ide
 			get { return null; }
 		}
 
+		public DocumentModel Document
+		{
+			get { return new DocumentModel(ProjectItem.FullPath); }
+		}
+
 		public void Activate()
 		{
 			DteModel dte = (DteModel)Dispatcher.ModelOf(ProjectItem.ContainingProject.DTE);
 			dte.ActiveWindow = this;
+		}
+	}
+
+	public class DocumentModel
+	{
+		public DocumentModel(string fullName)
+		{
+			FullName = fullName;
+		}
+
+		public string FullName { get; private set; }
+
+		public string Name
+		{
+			get { return Path.GetFileName(FullName); }
 		}
 	}
 
@@ -476,9 +640,12 @@ namespace Ide
 
 	public class ReferenceModel
 	{
+		/// <summary>
+		/// The name is the assembly's simple name, even where the reference gives a full one.
+		/// </summary>
 		public ReferenceModel(string name)
 		{
-			Name = name;
+			Name = name.Split(',')[0].Trim();
 		}
 
 		public string Name { get; private set; }
@@ -500,6 +667,11 @@ namespace Ide
 		public WebSiteModel(ProjectModel project)
 		{
 			this.project = project;
+		}
+
+		public EnvDTE.Project Project
+		{
+			get { return project.Proxy; }
 		}
 
 		public WebSiteItemsModel ProjectItems

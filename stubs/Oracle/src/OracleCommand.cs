@@ -9,7 +9,7 @@ using Mono.Data.Sqlite;
 
 namespace Devart.Data.Oracle
 {
-	public class OracleCommand : DbCommand
+	public class OracleCommand : Devart.Data.DbCommandBase
 	{
 		private readonly OracleParameterCollection parameters = new OracleParameterCollection();
 		private CommandType commandType = CommandType.Text;
@@ -63,6 +63,11 @@ namespace Devart.Data.Oracle
 			return new OracleDataReader(CreateSqliteCommand().ExecuteReader());
 		}
 
+		public new OracleDataReader ExecuteReader(CommandBehavior behavior)
+		{
+			return ExecuteReader();
+		}
+
 		public override int ExecuteNonQuery()
 		{
 			return CreateSqliteCommand().ExecuteNonQuery();
@@ -91,12 +96,14 @@ namespace Devart.Data.Oracle
 			return ExecuteReader();
 		}
 
+		/// <summary>
+		/// SQL text runs as it is. The stand-in server runs a stored procedure that returns a
+		/// cursor by running the query kept for it, with the command's parameters.
+		/// </summary>
 		private SqliteCommand CreateSqliteCommand()
 		{
-			if (CommandType != CommandType.Text)
-				throw new NotSupportedException("The Oracle stand-in runs SQL text only.");
 			SqliteCommand command = Connection.Inner.CreateCommand();
-			command.CommandText = CommandText;
+			command.CommandText = CommandType == CommandType.Text ? CommandText : OracleCommandBuilder.GetCursorSql(this);
 			foreach (OracleParameter parameter in parameters)
 				command.Parameters.Add(new SqliteParameter(":" + parameter.ParameterName.TrimStart(':'), parameter.Value ?? DBNull.Value));
 			return command;
@@ -165,6 +172,26 @@ namespace Devart.Data.Oracle
 		public override DataRowVersion SourceVersion { get; set; }
 
 		public override object Value { get; set; }
+
+		/// <summary>
+		/// An element of an array-bound value.
+		/// </summary>
+		public object this[int index]
+		{
+			get { return ((object[])Value)[index]; }
+			set
+			{
+				object[] values = Value as object[];
+				if (values == null || values.Length < ArrayLength)
+				{
+					object[] resized = new object[ArrayLength];
+					if (values != null)
+						Array.Copy(values, resized, Math.Min(values.Length, resized.Length));
+					Value = values = resized;
+				}
+				values[index] = value;
+			}
+		}
 
 		public override void ResetDbType()
 		{
@@ -293,7 +320,8 @@ namespace Devart.Data.Oracle
 	}
 
 	/// <summary>
-	/// Reads SQLite rows; integers are converted, since SQLite keeps every integer as 64 bits.
+	/// Reads SQLite rows; integers are converted, since SQLite keeps every integer as 64 bits, and
+	/// an empty string reads as NULL, as in Oracle.
 	/// </summary>
 	public class OracleDataReader : DbDataReader
 	{
@@ -329,11 +357,33 @@ namespace Devart.Data.Oracle
 		public override long GetInt64(int ordinal) { return Convert.ToInt64(inner.GetValue(ordinal)); }
 		public override string GetName(int ordinal) { return inner.GetName(ordinal); }
 		public override int GetOrdinal(string name) { return inner.GetOrdinal(name); }
-		public override DataTable GetSchemaTable() { return inner.GetSchemaTable(); }
+		/// <summary>
+		/// The columns' Oracle type names are added as TypeName.
+		/// </summary>
+		public override DataTable GetSchemaTable()
+		{
+			DataTable schema = inner.GetSchemaTable();
+			schema.Columns.Add("TypeName", typeof(string));
+			for (int i = 0; i < schema.Rows.Count; i++)
+			{
+				string declared = inner.GetDataTypeName(i).ToUpperInvariant();
+				int parenthesis = declared.IndexOf('(');
+				declared = parenthesis < 0 ? declared : declared.Substring(0, parenthesis);
+				schema.Rows[i]["TypeName"] = declared == "INTEGER" || declared == "REAL" ? "NUMBER" : declared == "TEXT" || declared == "" ? "VARCHAR2" : declared;
+			}
+			return schema;
+		}
 		public override string GetString(int ordinal) { return Convert.ToString(inner.GetValue(ordinal)); }
-		public override object GetValue(int ordinal) { return inner.GetValue(ordinal); }
-		public override int GetValues(object[] values) { return inner.GetValues(values); }
-		public override bool IsDBNull(int ordinal) { return inner.IsDBNull(ordinal); }
+		public override object GetValue(int ordinal) { object value = inner.GetValue(ordinal); return "".Equals(value) ? DBNull.Value : value; }
+		public override bool IsDBNull(int ordinal) { return GetValue(ordinal) is DBNull; }
+
+		public override int GetValues(object[] values)
+		{
+			int count = Math.Min(values.Length, FieldCount);
+			for (int i = 0; i < count; i++)
+				values[i] = GetValue(i);
+			return count;
+		}
 		public override bool NextResult() { return inner.NextResult(); }
 		public override bool Read() { return inner.Read(); }
 		public override void Close() { inner.Close(); }

@@ -12,7 +12,8 @@ namespace Devart.Data.Oracle
 	public enum OracleServerType
 	{
 		Oracle,
-		OracleTimesTen
+		OracleTimesTen,
+		OfficeLite
 	}
 
 	public class OracleConnection : DbConnection
@@ -23,6 +24,7 @@ namespace Devart.Data.Oracle
 		static OracleConnection()
 		{
 			SqliteFunction.RegisterFunction(typeof(NvlFunction));
+			SqliteFunction.RegisterFunction(typeof(DecodeFunction));
 		}
 
 		public OracleConnection()
@@ -48,6 +50,16 @@ namespace Devart.Data.Oracle
 		public string UserId
 		{
 			get { return Setting("User Id", "UID").ToUpperInvariant(); }
+		}
+
+		public string Sid
+		{
+			get { return Setting("SID"); }
+		}
+
+		public Version ShortServerVersion
+		{
+			get { return new Version(11, 2); }
 		}
 
 		public OracleServerType ServerType
@@ -118,19 +130,66 @@ namespace Devart.Data.Oracle
 			inner = null;
 		}
 
+		public OracleCommand CreateCommand(string commandText)
+		{
+			return new OracleCommand(commandText, this);
+		}
+
 		public override DataTable GetSchema(string collectionName)
+		{
+			return GetSchema(collectionName, null);
+		}
+
+		/// <summary>
+		/// Metadata collections read from the dictionary; a null restriction matches anything.
+		/// </summary>
+		public override DataTable GetSchema(string collectionName, string[] restrictionValues)
 		{
 			string sql;
 			switch (collectionName.ToLowerInvariant())
 			{
 				case "users":
-					sql = "SELECT username AS NAME, user_id AS ID, created AS CREATED FROM sys.all_users ORDER BY username";
+					sql = "SELECT username AS NAME, user_id AS ID, created AS CREATED FROM sys.all_users WHERE (:p0 IS NULL OR username = :p0) ORDER BY username";
+					break;
+				case "tables":
+					sql = "SELECT owner AS SCHEMA, table_name AS NAME FROM sys.all_tables WHERE (:p0 IS NULL OR owner = :p0) AND (:p1 IS NULL OR table_name = :p1) "
+						+ "ORDER BY owner, table_name";
+					break;
+				case "views":
+					sql = "SELECT owner AS SCHEMA, view_name AS NAME, text AS TEXT FROM sys.all_views WHERE (:p0 IS NULL OR owner = :p0) "
+						+ "AND (:p1 IS NULL OR view_name = :p1) ORDER BY owner, view_name";
+					break;
+				case "columns":
+				case "viewcolumns":
+					sql = "SELECT owner AS SCHEMA, table_name AS TABLENAME, column_name AS NAME, column_id AS POSITION, data_type AS DATATYPE, "
+						+ "data_length AS LENGTH, data_precision AS PRECISION, data_scale AS SCALE, nullable AS NULLABLE, data_default AS DEFAULTVALUE "
+						+ "FROM sys.all_tab_columns c WHERE (:p0 IS NULL OR owner = :p0) AND (:p1 IS NULL OR table_name = :p1) AND (:p2 IS NULL OR column_name = :p2) "
+						+ "AND " + (collectionName.ToLowerInvariant() == "columns" ? "NOT " : "") + "EXISTS (SELECT 1 FROM sys.all_views v "
+						+ "WHERE v.owner = c.owner AND v.view_name = c.table_name) ORDER BY owner, table_name, column_id";
+					break;
+				case "foreignkeys":
+					sql = "SELECT k.owner AS SCHEMA, k.table_name AS TABLENAME, k.constraint_name AS NAME, r.owner AS REFERENCEDSCHEMA, r.table_name AS REFERENCEDTABLE, "
+						+ "k.delete_rule AS DELETERULE FROM sys.all_constraints k JOIN sys.all_constraints r ON r.owner = k.r_owner AND r.constraint_name = k.r_constraint_name "
+						+ "WHERE k.constraint_type = 'R' AND (:p0 IS NULL OR k.owner = :p0) AND (:p1 IS NULL OR k.table_name = :p1) AND (:p2 IS NULL OR k.constraint_name = :p2) "
+						+ "ORDER BY k.owner, k.table_name, k.constraint_name";
+					break;
+				case "fullforeignkeycolumns":
+					sql = "SELECT k.owner AS SCHEMA, k.table_name AS TABLENAME, k.constraint_name AS NAME, c.column_name AS COLUMNNAME, c.position AS POSITION, "
+						+ "r.owner AS REFERENCEDSCHEMA, r.table_name AS REFERENCEDTABLE, rc.column_name AS REFERENCEDCOLUMN FROM sys.all_constraints k "
+						+ "JOIN sys.all_cons_columns c ON c.owner = k.owner AND c.constraint_name = k.constraint_name "
+						+ "JOIN sys.all_constraints r ON r.owner = k.r_owner AND r.constraint_name = k.r_constraint_name "
+						+ "JOIN sys.all_cons_columns rc ON rc.owner = r.owner AND rc.constraint_name = r.constraint_name AND rc.position = c.position "
+						+ "WHERE k.constraint_type = 'R' AND (:p0 IS NULL OR k.owner = :p0) AND (:p1 IS NULL OR k.table_name = :p1) AND (:p2 IS NULL OR k.constraint_name = :p2) "
+						+ "ORDER BY k.owner, k.table_name, k.constraint_name, c.position";
 					break;
 				default:
 					throw new ArgumentException("The requested collection (" + collectionName + ") is not defined.");
 			}
+			OracleCommand command = new OracleCommand(sql, this);
+			for (int i = 0; i < 3; i++)
+				command.Parameters.Add(new OracleParameter("p" + i, restrictionValues != null && i < restrictionValues.Length ? restrictionValues[i] : null));
 			DataTable table = new DataTable(collectionName);
-			using (OracleDataReader reader = new OracleCommand(sql, this).ExecuteReader())
+			using (OracleDataReader reader = command.ExecuteReader())
 				table.Load(reader);
 			return table;
 		}
@@ -159,6 +218,21 @@ namespace Devart.Data.Oracle
 				if (builder.TryGetValue(key, out value))
 					return (string)value;
 			return "";
+		}
+
+		/// <summary>
+		/// DECODE(value, search, result, ..., default).
+		/// </summary>
+		[SqliteFunction(Name = "DECODE", Arguments = -1, FuncType = FunctionType.Scalar)]
+		private class DecodeFunction : SqliteFunction
+		{
+			public override object Invoke(object[] args)
+			{
+				for (int i = 1; i + 1 < args.Length; i += 2)
+					if (Equals(args[0], args[i]))
+						return args[i + 1];
+				return args.Length % 2 == 0 ? args[args.Length - 1] : null;
+			}
 		}
 
 		[SqliteFunction(Name = "NVL", Arguments = 2, FuncType = FunctionType.Scalar)]

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using Microsoft.VisualStudio.Help.Interop;
+using IHelp = Microsoft.VisualStudio.Help.Interop.IHelp;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
 

@@ -28,6 +28,9 @@ namespace Devart.Data.Oracle.Vs
   ]
   internal class OracleDataProviderPackage : DbToolsPackage
   {
+    internal static EnvDTE.DTE DTE;
+    private OracleAddin OracleAddinHelper;
+
     /////////////////////////////////////////////////////////////////////////////
     // Overriden Package Implementation
 
@@ -46,7 +49,7 @@ namespace Devart.Data.Oracle.Vs
       // The add-in helper is created before base.Initialize, which may reach it through
       // AddinHelper.
       DTE = (EnvDTE.DTE)GetService(typeof(EnvDTE.DTE));
-      OracleAddinHelper = new OracleAddin(DTE);
+      OracleAddinHelper = new OracleAddin((EnvDTE._DTE)DTE);
 
       base.Initialize();
 
@@ -96,37 +99,34 @@ namespace Devart.Data.Oracle.Vs
     /// Rebuilds the helper from a fresh DTE when it has none, because DTE may still be unavailable
     /// while the package is initialising.
     /// </summary>
-    protected override DbToolsAddin AddinHelper
+    protected override DbToolsAddin GetAddin()
     {
-      get
-      {
         if (OracleAddinHelper.GetDte() == null)
         {
           DTE = (EnvDTE.DTE)GetService(typeof(EnvDTE.DTE));
-          OracleAddinHelper = new OracleAddin(DTE);
+          OracleAddinHelper = new OracleAddin((EnvDTE._DTE)DTE);
         }
         return OracleAddinHelper;
-      }
     }
 
-    protected override string ProviderName
+    protected override string GetProductName()
     {
-      get { return "Devart dotConnect for Oracle"; }
+      return "Devart dotConnect for Oracle";
     }
 
-    protected override string ProviderDetails
+    protected override string GetProductDescription()
     {
-      get { return "Devart dotConnect for Oracle\r\nCopyright 2002 - 2018 Devart. All rights reserved.\r\nWeb: www.provider.example/oracle\r\nSupport: support@provider.example"; }
+      return "Devart dotConnect for Oracle\r\nCopyright 2002 - 2018 Devart. All rights reserved.\r\nWeb: www.provider.example/oracle\r\nSupport: support@provider.example";
     }
     
-    protected override string ProviderID
+    protected override string GetProductId()
     {
-      get { return "9.6.540.0"; }
+      return "9.6.540.0";
     }
     
-    protected override Guid GuidVsPackageCmdSet
+    protected override Guid GetCommandSetGuid()
     {
-      get { return PackageIdentifiers.PackageGuid; }
+      return PackageIdentifiers.PackageGuid;
     }
     
     internal static string GetActiveDocumentFullName()
@@ -145,20 +145,20 @@ namespace Devart.Data.Oracle.Vs
       return null;
     }
 
-    protected override string ProductShortName
+    protected override string GetCompanyName()
     {
-      get { return "dotConnect for Oracle"; }
+      return "dotConnect for Oracle";
     }
 
-    protected override string ShortVersion
+    protected override string GetProductVersion()
     {
       // Keeps the first two parts of the version, as in "9.6".
-      get { return Devart.Common.Utils.TruncateVersion("9.6.540", 2); }
+      return Devart.Common.Utils.TruncateVersion("9.6.540", 2);
     }
 
-    protected override string EditionName
+    protected override string GetInstallId()
     {
-      get { return "Trial"; }
+      return "Trial";
     }
   }
 }

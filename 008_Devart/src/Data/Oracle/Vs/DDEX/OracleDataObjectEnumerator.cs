@@ -43,9 +43,9 @@ namespace Devart.Data.Oracle.Vs.DDEX
       // When the Data Source wizard finishes, the active project needs a reference to the provider
       // assembly, or code generated against it will not compile. Only the first selected project
       // gets it.
-      if (stackTrace.IndexOf("Microsoft.VSDesigner.Data.DataSourceWizard.DataSourceWizard.Finish()") != -1 && OracleDataProviderPackage.Dte != null)
+      if (stackTrace.IndexOf("Microsoft.VSDesigner.Data.DataSourceWizard.DataSourceWizard.Finish()") != -1 && OracleDataProviderPackage.DTE != null)
       {
-        object[] projects = (object[])((EnvDTE._DTE)OracleDataProviderPackage.Dte).ActiveSolutionProjects;
+        object[] projects = (object[])((EnvDTE._DTE)OracleDataProviderPackage.DTE).ActiveSolutionProjects;
         if (projects.Length > 0)
         {
           VsIdeProject project = new VsIdeProject((EnvDTE.Project)projects[0]);

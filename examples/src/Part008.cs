@@ -1,0 +1,124 @@
+using System;
+using System.ComponentModel.Design;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Devart.Common.Design;
+using Devart.Data.Oracle;
+using Devart.Data.Oracle.Design;
+using Devart.Data.Oracle.Vs;
+using Devart.Data.Oracle.Vs.DDEX;
+using Devart.Data.Oracle.Wizards;
+using Ide;
+using Microsoft.VisualStudio.Data;
+using Microsoft.VisualStudio.Shell.Interop;
+
+namespace Examples
+{
+	internal static class Part008
+	{
+		/// <summary>
+		/// The command ids of the package's menu, as its menu resource names them.
+		/// </summary>
+		private static readonly uint[] CommandIds = { 0x0100, 0x0200, 0x0300, 0x0400, 0x0500, 0x0600, 0x0700, 0x0800, 0x0900, 0x1000, 0x1100, 0x1200, 0x1300, 40976, 40992 };
+
+		/// <summary>
+		/// 8.1-8.4, 8.8, 8.9: package SOLUTIONFOLDER PROJECT [COMMANDID...] plays the IDE: it sites
+		/// the package, prints its commands and about-box details, raises the broadcast that follows
+		/// start-up and a build, invokes the given commands (hex like 0x0500, or decimal), then
+		/// prints what the IDE was asked to do.
+		/// </summary>
+		public static void Package(string[] args)
+		{
+			DteModel ide = new DteModel(args[0]);
+			ide.SelectedProject = ide.Project(args[1]);
+			ide.UIShell.ToolWindows.Add(new Guid("74628d84-f8f6-41ba-aef2-7aeea57b3267"));
+			ConnectionPage.LastConnectionString = "Data Source=" + Part003.CreateSampleServer() + ";User Id=HR";
+
+			OracleDataProviderPackage package = new OracleDataProviderPackage();
+			package.SetSite(ide.Services);
+			IMenuCommandService commands = (IMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
+			foreach (uint id in CommandIds)
+			{
+				MenuCommand command = commands.FindCommand(new CommandID(PackageIdentifiers.PackageGuid, (int)id));
+				Console.WriteLine("command 0x{0:X4} {1}", id, command == null ? "not registered" : command.Visible ? "visible" : "hidden");
+			}
+			string name, details, id2;
+			((IVsInstalledProduct)package).OfficialName(out name);
+			((IVsInstalledProduct)package).ProductDetails(out details);
+			((IVsInstalledProduct)package).ProductID(out id2);
+			Console.WriteLine("about: {0}; {1}; {2}", name, details.Replace("\r\n", " | "), id2);
+
+			ide.Shell.Zombie = false;
+			ide.Shell.Broadcast(0x0015);
+			Console.WriteLine("toolbox: {0}", string.Join(", ", ide.Toolbox.Items.Select(item => item.Key + "/" + item.Value.TypeName)));
+			ide.BuildEvents.BeginBuild(EnvDTE.vsBuildScope.vsBuildScopeSolution, EnvDTE.vsBuildAction.vsBuildActionBuild);
+
+			foreach (string command in args.Skip(2))
+			{
+				int value = command.StartsWith("0x") ? Convert.ToInt32(command, 16) : int.Parse(command);
+				try
+				{
+					commands.FindCommand(new CommandID(PackageIdentifiers.PackageGuid, value)).Invoke();
+				}
+				catch (Exception ex)
+				{
+					Console.WriteLine("command {0} failed: {1}", command, ex.Message);
+				}
+			}
+			Console.WriteLine("help topics: {0}", string.Join(", ", ide.Help.Topics));
+			Console.WriteLine("tool windows shown: {0}", ide.UIShell.Shown.Count);
+			Console.WriteLine("active document: {0}; active window: {1}", OracleDataProviderPackage.GetActiveDocumentFullName(), OracleDataProviderPackage.GetActiveWindowFullName());
+		}
+
+		/// <summary>
+		/// 8.5: schema COLLECTION [RESTRICTION...] plays the schema browser on the sample server:
+		/// it creates the provider's objects through its factory and prints the collection's rows
+		/// ("-" is a null restriction).
+		/// </summary>
+		public static void Schema(string[] args)
+		{
+			OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+			DataConnectionSupport support = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
+			support.ConnectionString = "Data Source=" + Part003.CreateSampleServer() + ";User Id=HR";
+			Devart.Data.Oracle.Vs.DDEX.OracleDataObjectEnumerator enumerator = new Devart.Data.Oracle.Vs.DDEX.OracleDataObjectEnumerator();
+			enumerator.Connection = new DataConnection(support);
+			object[] restrictions = args.Skip(1).Select(value => value == "-" ? null : (object)value).ToArray();
+			DataReader reader = enumerator.EnumerateObjects(args[0], null, restrictions.Length == 0 ? null : restrictions, null, new object[] { args[0] });
+			if (reader == null)
+				return;
+			while (reader.Read())
+				Console.WriteLine(string.Join(" | ", Enumerable.Range(0, reader.ItemCount).Select(i => reader.GetItemName(i) + "=" + reader.GetItem(i))));
+		}
+
+		/// <summary>
+		/// 8.6: value-editor TYPE VALUE... opens the value editor for an array-bound parameter of
+		/// the Oracle type with the given elements, then prints the elements it wrote back.
+		/// </summary>
+		public static void ValueEditor(string[] args)
+		{
+			OracleDbType type = (OracleDbType)Enum.Parse(typeof(OracleDbType), args[0]);
+			OracleParameter parameter = new OracleParameter("P_VALUES", type);
+			parameter.ArrayLength = args.Length - 1;
+			for (int i = 1; i < args.Length; i++)
+				parameter[i - 1] = OracleUtils.ObjectToOracleValue(args[i], type);
+			using (OracleParameterValueEditor editor = new OracleParameterValueEditor(parameter))
+				Console.WriteLine("dialog: {0}", editor.ShowDialog());
+			for (int i = 0; i < parameter.ArrayLength; i++)
+				Console.WriteLine("[{0}] {1}", i, OracleUtils.OracleValueToString(parameter[i]));
+		}
+
+		/// <summary>
+		/// 8.7: name-dialog NAME CONTEXT opens the object name dialog and prints the name chosen.
+		/// </summary>
+		public static void NameDialog(string[] args)
+		{
+			using (ObjectNameForm form = new ObjectNameForm(args[0], args[1]))
+			{
+				form.SetOriginalName(args[0]);
+				form.SetNewName(args[0]);
+				Console.WriteLine("{0}: {1}", form.ShowDialog(), form.GetNewName());
+			}
+		}
+	}
+}
