@@ -320,8 +320,9 @@ namespace Devart.Data.Oracle
 	}
 
 	/// <summary>
-	/// Reads SQLite rows; integers are converted, since SQLite keeps every integer as 64 bits, and
-	/// an empty string reads as NULL, as in Oracle.
+	/// Reads SQLite rows as Oracle gives them: integers are converted, since SQLite keeps every
+	/// integer as 64 bits; an empty string reads as NULL; a name written in lower case (an
+	/// unquoted one) reads in upper case.
 	/// </summary>
 	public class OracleDataReader : DbDataReader
 	{
@@ -355,7 +356,12 @@ namespace Devart.Data.Oracle
 		public override short GetInt16(int ordinal) { return Convert.ToInt16(inner.GetValue(ordinal)); }
 		public override int GetInt32(int ordinal) { return Convert.ToInt32(inner.GetValue(ordinal)); }
 		public override long GetInt64(int ordinal) { return Convert.ToInt64(inner.GetValue(ordinal)); }
-		public override string GetName(int ordinal) { return inner.GetName(ordinal); }
+		public override string GetName(int ordinal) { return OracleName(inner.GetName(ordinal)); }
+
+		private static string OracleName(string name)
+		{
+			return name == name.ToLowerInvariant() ? name.ToUpperInvariant() : name;
+		}
 		public override int GetOrdinal(string name) { return inner.GetOrdinal(name); }
 		/// <summary>
 		/// The columns' Oracle type names are added as TypeName.
@@ -366,6 +372,7 @@ namespace Devart.Data.Oracle
 			schema.Columns.Add("TypeName", typeof(string));
 			for (int i = 0; i < schema.Rows.Count; i++)
 			{
+				schema.Rows[i][SchemaTableColumn.ColumnName] = OracleName((string)schema.Rows[i][SchemaTableColumn.ColumnName]);
 				string declared = inner.GetDataTypeName(i).ToUpperInvariant();
 				int parenthesis = declared.IndexOf('(');
 				declared = parenthesis < 0 ? declared : declared.Substring(0, parenthesis);
