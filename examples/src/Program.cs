@@ -10,6 +10,10 @@ namespace Examples
 	{
 		private static readonly Dictionary<string, Action<string[]>> Verbs = new Dictionary<string, Action<string[]>>
 		{
+			{ "model", Part001.Model },
+			{ "solution", Part001.Solution },
+			{ "options", Part001.Options },
+			{ "rename", Part001.Rename },
 			{ "token", Part002.Token },
 			{ "span", Part002.Span },
 			{ "visualize", Part002.Visualize },

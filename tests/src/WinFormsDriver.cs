@@ -27,7 +27,7 @@ namespace Tests
 					{
 						seen = text;
 						timer.Stop();
-						if (form.Visible)
+						if (form.Visible && form.DialogResult == DialogResult.None)
 							form.Close();
 						return;
 					}

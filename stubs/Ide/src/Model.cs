@@ -27,15 +27,29 @@ namespace Ide
 		private readonly List<ProjectModel> projects = new List<ProjectModel>();
 		private readonly ServiceContainer services = new ServiceContainer();
 
+		private readonly List<object> topLevel = new List<object>();
+
+		/// <summary>
+		/// A solution file in the folder lists the projects and solution folders; without one, each
+		/// .csproj/.vbproj below the folder is a project, and so is each folder with a web.config.
+		/// </summary>
 		public DteModel(string solutionFolder)
 		{
-			FullName = Path.GetFullPath(solutionFolder);
-			foreach (string file in Directory.GetFiles(FullName, "*.*proj", SearchOption.AllDirectories).OrderBy(file => file))
-				if (file.EndsWith(".csproj") || file.EndsWith(".vbproj"))
-					projects.Add(new ProjectModel(this, file, Path.GetDirectoryName(file)));
-			foreach (string config in Directory.GetFiles(FullName, "web.config", SearchOption.AllDirectories).OrderBy(file => file))
-				if (!projects.Any(project => project.Folder == Path.GetDirectoryName(config)))
-					projects.Add(new ProjectModel(this, null, Path.GetDirectoryName(config)));
+			FolderName = Path.GetFullPath(solutionFolder);
+			string solution = Directory.GetFiles(FolderName, "*.sln").FirstOrDefault();
+			FullName = solution ?? FolderName;
+			if (solution != null)
+				ReadSolution(solution);
+			else
+			{
+				foreach (string file in Directory.GetFiles(FolderName, "*.*proj", SearchOption.AllDirectories).OrderBy(file => file))
+					if (file.EndsWith(".csproj") || file.EndsWith(".vbproj"))
+						projects.Add(new ProjectModel(this, file, Path.GetDirectoryName(file)));
+				foreach (string config in Directory.GetFiles(FolderName, "web.config", SearchOption.AllDirectories).OrderBy(file => file))
+					if (!projects.Any(project => project.Folder == Path.GetDirectoryName(config)))
+						projects.Add(new ProjectModel(this, null, Path.GetDirectoryName(config)));
+				topLevel.AddRange(projects);
+			}
 			SelectedProject = projects.FirstOrDefault();
 			Shell = new ShellModel();
 			UIShell = new UIShellModel();
@@ -140,6 +154,97 @@ namespace Ide
 		{
 			return projects.First(project => project.Name == name);
 		}
+
+		public string FolderName { get; private set; }
+
+		internal IEnumerable<object> TopLevel
+		{
+			get { return topLevel; }
+		}
+
+		private void ReadSolution(string solution)
+		{
+			Dictionary<string, object> byGuid = new Dictionary<string, object>();
+			string text = File.ReadAllText(solution);
+			foreach (System.Text.RegularExpressions.Match entry in System.Text.RegularExpressions.Regex.Matches(text,
+				@"Project\(""\{(?<type>[^}]+)\}""\)\s*=\s*""(?<name>[^""]*)""\s*,\s*""(?<path>[^""]*)""\s*,\s*""(?<guid>\{[^}]+\})"""))
+			{
+				string path = Path.Combine(FolderName, entry.Groups["path"].Value.Replace('\\', Path.DirectorySeparatorChar));
+				object item;
+				if (entry.Groups["type"].Value.ToUpperInvariant() == "2150E333-8FDC-42A3-9474-1A3956D46DE8")
+					item = new SolutionFolderModel(entry.Groups["name"].Value);
+				else
+				{
+					ProjectModel project = Directory.Exists(path) ? new ProjectModel(this, null, path.TrimEnd(Path.DirectorySeparatorChar)) : new ProjectModel(this, path, Path.GetDirectoryName(path));
+					projects.Add(project);
+					item = project;
+				}
+				byGuid[entry.Groups["guid"].Value.ToUpperInvariant()] = item;
+			}
+			HashSet<object> nested = new HashSet<object>();
+			foreach (System.Text.RegularExpressions.Match pair in System.Text.RegularExpressions.Regex.Matches(text, @"(?<child>\{[0-9A-Fa-f-]+\})\s*=\s*(?<parent>\{[0-9A-Fa-f-]+\})"))
+			{
+				object child, parent;
+				if (byGuid.TryGetValue(pair.Groups["child"].Value.ToUpperInvariant(), out child) && byGuid.TryGetValue(pair.Groups["parent"].Value.ToUpperInvariant(), out parent)
+					&& parent is SolutionFolderModel)
+				{
+					((SolutionFolderModel)parent).Children.Add(child);
+					nested.Add(child);
+				}
+			}
+			topLevel.AddRange(byGuid.Values.Where(item => !nested.Contains(item)));
+		}
+	}
+
+	/// <summary>
+	/// A solution folder: its items are the projects and folders nested in it.
+	/// </summary>
+	public class SolutionFolderModel
+	{
+		public SolutionFolderModel(string name)
+		{
+			Name = name;
+			Children = new List<object>();
+		}
+
+		public string Name { get; private set; }
+
+		internal List<object> Children { get; private set; }
+
+		public string Kind
+		{
+			get { return EnvDTE80.ProjectKinds.vsProjectKindSolutionFolder; }
+		}
+
+		public object Object
+		{
+			get { return null; }
+		}
+
+		public CollectionModel ProjectItems
+		{
+			get { return new CollectionModel(typeof(EnvDTE.ProjectItem), Children.Select(child => (object)new SolutionFolderItemModel(child))); }
+		}
+	}
+
+	public class SolutionFolderItemModel
+	{
+		private readonly object project;
+
+		public SolutionFolderItemModel(object project)
+		{
+			this.project = project;
+		}
+
+		public string Name
+		{
+			get { return (string)project.GetType().GetProperty("Name").GetValue(project, null); }
+		}
+
+		public EnvDTE.Project SubProject
+		{
+			get { return Dispatcher.For<EnvDTE.Project>(project); }
+		}
 	}
 
 	public class SolutionModel
@@ -158,7 +263,7 @@ namespace Ide
 
 		public CollectionModel Projects
 		{
-			get { return new CollectionModel(typeof(EnvDTE.Project), dte.AllProjects.Cast<object>()); }
+			get { return new CollectionModel(typeof(EnvDTE.Project), dte.TopLevel); }
 		}
 	}
 
@@ -241,7 +346,7 @@ namespace Ide
 
 		public string UniqueName
 		{
-			get { return FullName.Substring(dte.FullName.Length).TrimStart(Path.DirectorySeparatorChar); }
+			get { return FullName.Substring(dte.FolderName.Length).TrimStart(Path.DirectorySeparatorChar); }
 		}
 
 		public EnvDTE.DTE DTE
@@ -303,6 +408,29 @@ namespace Ide
 			document.Save(File);
 		}
 
+		/// <summary>
+		/// From TargetFramework (netcoreapp3.1, net8.0, net48) or TargetFrameworkVersion (v4.8).
+		/// </summary>
+		internal string TargetFrameworkMoniker
+		{
+			get
+			{
+				XElement element = File == null ? null : Load().Descendants().FirstOrDefault(candidate => candidate.Name.LocalName == "TargetFramework" || candidate.Name.LocalName == "TargetFrameworkVersion");
+				string framework = element == null ? "v4.0" : element.Value;
+				System.Text.RegularExpressions.Match core = System.Text.RegularExpressions.Regex.Match(framework, @"^(netcoreapp(?<v>\d+\.\d+)|net(?<v>[5-9]\d*\.\d+))");
+				if (core.Success)
+					return ".NETCoreApp,Version=v" + core.Groups["v"].Value;
+				return ".NETFramework,Version=v" + (framework.StartsWith("v") ? framework.Substring(1) : string.Join(".", framework.Substring(3).ToCharArray()));
+			}
+		}
+
+		internal string HintPath(string reference)
+		{
+			XElement item = File == null ? null : Load().Descendants().FirstOrDefault(candidate => candidate.Name.LocalName == "Reference" && (string)candidate.Attribute("Include") == reference);
+			XElement hint = item == null ? null : item.Elements().FirstOrDefault(candidate => candidate.Name.LocalName == "HintPath");
+			return hint == null ? null : Path.GetFullPath(Path.Combine(Folder, hint.Value.Replace('\\', Path.DirectorySeparatorChar)));
+		}
+
 		internal string RelativePath(string fileName)
 		{
 			return Path.GetFullPath(fileName).Substring(Folder.Length + 1).Replace('/', '\\');
@@ -345,7 +473,7 @@ namespace Ide
 			this.project = project;
 		}
 
-		private static readonly string[] Names = { "FullPath", "RootNamespace", "DefaultNamespace", "AssemblyName" };
+		private static readonly string[] Names = { "FullPath", "RootNamespace", "DefaultNamespace", "AssemblyName", "TargetFrameworkMoniker" };
 
 		public int Count
 		{
@@ -365,6 +493,8 @@ namespace Ide
 					return new PropertyModel((string)index, project.RootNamespace);
 				case "AssemblyName":
 					return new PropertyModel("AssemblyName", project.Name);
+				case "TargetFrameworkMoniker":
+					return new PropertyModel("TargetFrameworkMoniker", project.TargetFrameworkMoniker);
 				default:
 					throw new ArgumentException("Invalid property: " + index);
 			}
@@ -500,6 +630,16 @@ namespace Ide
 			return new WindowModel(this);
 		}
 
+		public FileCodeModelModel FileCodeModel
+		{
+			get { return FullPath.EndsWith(".cs") ? FileCodeModelModel.For(FullPath) : null; }
+		}
+
+		public EnvDTE.Project SubProject
+		{
+			get { return null; }
+		}
+
 		public CollectionModel Properties
 		{
 			get
@@ -613,7 +753,7 @@ namespace Ide
 
 		private List<object> All
 		{
-			get { return project.Items("Reference").Select(name => (object)new ReferenceModel(name)).ToList(); }
+			get { return project.Items("Reference").Select(name => (object)new ReferenceModel(name, project.HintPath(name))).ToList(); }
 		}
 
 		public int Count
@@ -634,7 +774,7 @@ namespace Ide
 		public ReferenceModel Add(string bstrPath)
 		{
 			project.AddItem("Reference", bstrPath);
-			return new ReferenceModel(bstrPath);
+			return new ReferenceModel(bstrPath, null);
 		}
 	}
 
@@ -643,12 +783,18 @@ namespace Ide
 		/// <summary>
 		/// The name is the assembly's simple name, even where the reference gives a full one.
 		/// </summary>
-		public ReferenceModel(string name)
+		public ReferenceModel(string name, string path)
 		{
 			Name = name.Split(',')[0].Trim();
+			Path = path ?? "";
 		}
 
 		public string Name { get; private set; }
+
+		/// <summary>
+		/// The assembly's file, from the reference's HintPath.
+		/// </summary>
+		public string Path { get; private set; }
 
 		public string Identity
 		{
