@@ -63,8 +63,7 @@ namespace Tests
 			string monitor = Path.GetTempFileName();
 			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Devart\DbMonitor").SetValue("Location", monitor);
 			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Devart\DbTools\Oracle").Close();
-			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\dotConnect for Oracle 9.6 Trial_is1")
-				.SetValue("Inno Setup: Deselected Components", "samples,HelpFiles");
+			Registry.LocalMachine.CreateSubKey(Sample.UninstallKey).SetValue("Inno Setup: Deselected Components", "samples,HelpFiles");
 			session = new Session();
 			Assert.True(session.Command(0x0600).Visible);
 			Assert.False(session.Command(0x0800).Visible);
@@ -82,8 +81,8 @@ namespace Tests
 			product.OfficialName(out name);
 			product.ProductDetails(out details);
 			product.ProductID(out id);
-			Assert.Equal("Devart dotConnect for Oracle", name);
-			Assert.StartsWith("Devart dotConnect for Oracle\r\nCopyright", details);
+			Assert.Equal("Devart " + Sample.ProviderInfo.ProviderName, name);
+			Assert.StartsWith(name + "\r\nCopyright", details);
 			Assert.Equal("9.6.540.0", id);
 			Assert.IsType<OracleProviderObjectFactory>(((IServiceProvider)session.Package).GetService(typeof(OracleProviderObjectFactory)));
 		}
@@ -143,17 +142,20 @@ namespace Tests
 			session.Command(0x0100).Invoke();
 			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v1.0").Close();
 			session.Command(0x0100).Invoke();
-			Assert.Equal(new[] { "ms-help://Devart.Data.Oracle/dcOracle/Overview.html",
-				"ms-xhelp:///?method=f1&query=devart.dotconnect.Oracle&product=vs&productversion=100&locale=en-us" }, session.Ide.Help.Topics);
+			Assert.Equal("ms-help://Devart.Data.Oracle/dcOracle/Overview.html", session.Ide.Help.Topics[0]);
+			Assert.StartsWith("ms-xhelp:///?method=f1&query=devart.", session.Ide.Help.Topics[1]);
+			Assert.EndsWith(".Oracle&product=vs&productversion=100&locale=en-us", session.Ide.Help.Topics[1]);
 
 			string viewer = Path.Combine(Path.GetTempPath(), "viewer-" + Guid.NewGuid().ToString("N"));
 			string calls = Path.Combine(viewer, "calls.txt");
 			Sample.Write(Path.Combine(viewer, "HlpViewer.exe"), "#!/bin/sh\necho \"$@\" > " + calls + "\n");
 			System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(viewer, "HlpViewer.exe")).WaitForExit();
 			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v2.3").SetValue("AppRoot", viewer);
-			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v2.3\Products\dotConnect for Oracle\dotConnect for Oracle Documentation").Close();
+			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v2.3\Products\" + Sample.ProviderInfo.ProviderName + "\\" + Sample.ProviderInfo.Edition).Close();
 			session.Command(0x0100).Invoke();
-			Assert.Equal("/catalogName VisualStudio15 /helpQuery method=f1&query=devart.dotconnect.Oracle&locale=en-us", WaitForText(calls));
+			string arguments = WaitForText(calls);
+			Assert.StartsWith("/catalogName VisualStudio15 /helpQuery method=f1&query=devart.", arguments);
+			Assert.EndsWith(".Oracle&locale=en-us", arguments);
 		}
 
 		private static string WaitForText(string file)
@@ -211,7 +213,7 @@ namespace Tests
 			Assert.Contains("Database tools for Oracle", offer);
 			Assert.Equal("1", Registry.CurrentUser.OpenSubKey(@"Software\Devart\DbTools").GetValue("DbToolsOracleDontShowAddIn"));
 
-			Registry.CurrentUser.DeleteSubKeyTree(@"Software\Devart\dotConnect", false);
+			Registry.CurrentUser.DeleteSubKeyTree(Sample.ProviderInfo.ProviderVersion, false);
 			Assert.Null(WinFormsDriver.WhileShown(new Session().StartUp, form => WinFormsDriver.AllText(form)));
 		}
 

@@ -59,11 +59,17 @@ namespace Tests
 		/// Removes what the design-time tools and the tests keep in the registry; the database
 		/// tools count as installed unless a test says otherwise.
 		/// </summary>
+		public static readonly Devart.Common.Addin.AddinInfo ProviderInfo = new Devart.Data.Oracle.Addin.OracleAddin(null).GetProviderInfo();
+
+		/// <summary>
+		/// Where setup records the components left out of the installation.
+		/// </summary>
+		public static readonly string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + ProviderInfo.ProviderName + " 9.6 Trial_is1";
+
 		public static void ResetRegistry(bool toolsInstalled = true)
 		{
 			Registry.CurrentUser.DeleteSubKeyTree(@"Software\Devart", false);
-			foreach (string key in new[] { @"SOFTWARE\Devart", @"SOFTWARE\Microsoft\Help", @"SOFTWARE\Microsoft\MSHelp", @"SOFTWARE\Classes\htmlfile",
-				@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\dotConnect for Oracle 9.6 Trial_is1" })
+			foreach (string key in new[] { @"SOFTWARE\Devart", @"SOFTWARE\Microsoft\Help", @"SOFTWARE\Microsoft\MSHelp", @"SOFTWARE\Classes\htmlfile", UninstallKey })
 				Registry.LocalMachine.DeleteSubKeyTree(key, false);
 			if (toolsInstalled)
 				Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Devart\DbTools\Oracle").Close();
