@@ -128,11 +128,6 @@ namespace Ide
 
 		public string FullName { get; private set; }
 
-		public IList<ProjectModel> AllProjects
-		{
-			get { return projects; }
-		}
-
 		/// <summary>
 		/// The project selected in the solution explorer.
 		/// </summary>
@@ -796,10 +791,6 @@ namespace Ide
 		/// </summary>
 		public string Path { get; private set; }
 
-		public string Identity
-		{
-			get { return Name; }
-		}
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
@@ -27,10 +28,10 @@ namespace Devart.Common.Design
       Label text = new Label { Location = new Point(12, 12), Size = new Size(396, 64),
         Text = description + "\n" + providerDescription + (hasDeveloperEdition ? " developer edition users get them free." : "") };
       LinkLabel more = new LinkLabel { Location = new Point(12, 80), AutoSize = true, Text = "More information" };
-      more.LinkClicked += delegate { WebLauncher.Execute(helpUrl, WebLauncher.BrowserMode.CommandLine, true, 0); };
+      more.LinkClicked += delegate { Process.Start(helpUrl); };
       cbDontShow = new CheckBox { Location = new Point(12, 104), AutoSize = true, Text = "Do not show this again" };
       Button download = new Button { Text = "Download", Location = new Point(252, 134), DialogResult = DialogResult.OK };
-      download.Click += delegate { WebLauncher.Execute(url, WebLauncher.BrowserMode.CommandLine, true, 0); };
+      download.Click += delegate { Process.Start(url); };
       Button close = new Button { Text = "Close", Location = new Point(333, 134), DialogResult = DialogResult.Cancel };
       Controls.AddRange(new Control[] { text, more, cbDontShow, download, close });
       CancelButton = close;
