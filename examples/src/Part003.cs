@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
@@ -54,7 +55,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 3.3: objects-wizard SOLUTIONFOLDER [PROJECT] [USER] plays the IDE on the folder and the
+		/// 3.3: objects-wizard SOLUTIONFOLDER [PROJECT] [USER] [--server SCRIPT] plays the IDE on the folder and the
 		/// sample server, and opens the objects wizard from the project's menu.
 		/// </summary>
 		public static void ObjectsWizard(string[] args)
@@ -67,7 +68,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 3.4: package-wizard SOLUTIONFOLDER [PROJECT] [USER] does the same for the package wizard.
+		/// 3.4: package-wizard SOLUTIONFOLDER [PROJECT] [USER] [--server SCRIPT] does the same for the package wizard.
 		/// </summary>
 		public static void PackageWizard(string[] args)
 		{
@@ -79,22 +80,36 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// Loads the solution folder, selects the project, and makes the sample server the
-		/// connection the wizards offer.
+		/// Loads the solution folder, selects the project, and makes the sample server (or one built
+		/// from the script given with --server) the connection the wizards offer.
 		/// </summary>
-		internal static EnvDTE._DTE OpenIde(string[] args)
+		internal static EnvDTE._DTE OpenIde(string[] arguments)
 		{
+			List<string> args = arguments.ToList();
+			string server = CreateServer(args);
 			DteModel ide = new DteModel(args[0]);
-			if (args.Length > 1)
+			if (args.Count > 1)
 				ide.SelectedProject = ide.Project(args[1]);
-			ConnectionPage.LastConnectionString = "Data Source=" + CreateSampleServer() + ";User Id=" + (args.Length > 2 ? args[2] : "HR");
+			ConnectionPage.LastConnectionString = "Data Source=" + server + ";User Id=" + (args.Count > 2 ? args[2] : "HR");
 			return (EnvDTE._DTE)ide.Dte;
 		}
 
-		internal static string CreateSampleServer()
+		/// <summary>
+		/// Builds this run's own server file (deleted when the run ends) from the script that follows
+		/// --server (taken out of the arguments), or from the sample script.
+		/// </summary>
+		internal static string CreateServer(List<string> args)
 		{
-			string file = Path.Combine(Path.GetTempPath(), "sample-server.db");
-			OracleServer.Create(file, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.sql"));
+			string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.sql");
+			int option = args.IndexOf("--server");
+			if (option >= 0)
+			{
+				script = args[option + 1];
+				args.RemoveRange(option, 2);
+			}
+			string file = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N") + ".db");
+			OracleServer.Create(file, script);
+			AppDomain.CurrentDomain.ProcessExit += delegate { File.Delete(file); };
 			return file;
 		}
 

@@ -13,16 +13,21 @@ namespace Examples
 	internal static class Part006
 	{
 		/// <summary>
-		/// 6.1, the EF tools' part: reverse [--schema S]... [--table T]... [--user U] configures the
-		/// provider's design-time services, creates the database model factory through them and
-		/// prints the model of the sample server for the selection.
+		/// 6.1, the EF tools' part: reverse [--schema S]... [--table T]... [--user U] [--server SCRIPT]
+		/// configures the provider's design-time services, creates the database model factory through
+		/// them and prints the model of the sample server (or one built from the script) for the
+		/// selection.
 		/// </summary>
-		public static void Reverse(string[] args)
+		public static void Reverse(string[] arguments)
 		{
+			List<string> args = arguments.ToList();
+			string server = Part003.CreateServer(args);
 			List<string> schemas = new List<string>(), tables = new List<string>();
 			string user = "HR";
-			for (int i = 0; i + 1 < args.Length; i += 2)
+			for (int i = 0; i < args.Count; i += 2)
 			{
+				if (i + 1 == args.Count || args[i] != "--schema" && args[i] != "--table" && args[i] != "--user")
+					throw new ArgumentException("reverse takes --schema S, --table T, --user U and --server SCRIPT; not " + args[i]);
 				if (args[i] == "--schema")
 					schemas.Add(args[i + 1]);
 				else if (args[i] == "--table")
@@ -36,7 +41,7 @@ namespace Examples
 			new OracleDesignTimeServices().ConfigureDesignTimeServices(services);
 			IDatabaseModelFactory factory = services.BuildServiceProvider().GetRequiredService<IDatabaseModelFactory>();
 			TableSelectionSet selection = new TableSelectionSet(tables, schemas);
-			DatabaseModel model = factory.Create("Data Source=" + Part003.CreateSampleServer() + ";User Id=" + user, selection);
+			DatabaseModel model = factory.Create("Data Source=" + server + ";User Id=" + user, selection);
 
 			Console.WriteLine("database {0}", model.DatabaseName);
 			foreach (TableModel table in model.Tables)

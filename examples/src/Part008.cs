@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Data;
 using System.Linq;
@@ -33,10 +34,12 @@ namespace Examples
 			DteModel ide = new DteModel(args[0]);
 			ide.SelectedProject = ide.Project(args[1]);
 			ide.UIShell.ToolWindows.Add(new Guid("74628d84-f8f6-41ba-aef2-7aeea57b3267"));
-			ConnectionPage.LastConnectionString = "Data Source=" + Part003.CreateSampleServer() + ";User Id=HR";
+			ConnectionPage.LastConnectionString = "Data Source=" + Part003.CreateServer(new List<string>()) + ";User Id=HR";
 
 			OracleDataProviderPackage package = new OracleDataProviderPackage();
 			package.SetSite(ide.Services);
+			object factory = ((IServiceProvider)package).GetService(typeof(OracleProviderObjectFactory));
+			Console.WriteLine("factory service: {0}", factory == null ? "none" : factory.GetType().FullName);
 			IMenuCommandService commands = (IMenuCommandService)((IServiceProvider)package).GetService(typeof(IMenuCommandService));
 			foreach (uint id in CommandIds)
 			{
@@ -72,15 +75,49 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 8.5: schema COLLECTION [RESTRICTION...] plays the schema browser on the sample server:
-		/// it creates the provider's objects through its factory and prints the collection's rows
-		/// ("-" is a null restriction).
+		/// 8.5: connection [CONNECTIONSTRING] plays the IDE's Add Connection dialog: it creates the
+		/// provider's connection properties and control through its factory, shows the control and
+		/// prints the connection string after OK.
 		/// </summary>
-		public static void Schema(string[] args)
+		public static void Connection(string[] args)
 		{
 			OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+			DataConnectionProperties properties = (DataConnectionProperties)factory.CreateObject(typeof(DataConnectionProperties));
+			DataConnectionUIControl control = (DataConnectionUIControl)factory.CreateObject(typeof(DataConnectionUIControl));
+			properties.Parse(args.Length > 0 ? args[0] : "");
+			control.Initialize(properties);
+			control.LoadProperties();
+			using (Form dialog = new Form { Text = "Add Connection", ClientSize = new System.Drawing.Size(320, 130) })
+			{
+				FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34, FlowDirection = FlowDirection.RightToLeft };
+				Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+				Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+				buttons.Controls.AddRange(new Control[] { cancel, ok });
+				control.Dock = DockStyle.Fill;
+				dialog.Controls.AddRange(new Control[] { control, buttons });
+				dialog.AcceptButton = ok;
+				dialog.CancelButton = cancel;
+				DialogResult result = dialog.ShowDialog();
+				Console.WriteLine("{0}: {1}", result, properties.ToFullString());
+			}
+		}
+
+		/// <summary>
+		/// 8.5: schema COLLECTION [RESTRICTION...] [--server SCRIPT] [--user USER] plays the schema
+		/// browser on the sample server, or on one built from the script: it creates the provider's
+		/// objects through its factory and prints the collection's rows ("-" is a null restriction).
+		/// </summary>
+		public static void Schema(string[] arguments)
+		{
+			List<string> args = arguments.ToList();
+			string server = Part003.CreateServer(args);
+			int user = args.IndexOf("--user");
+			string userId = user < 0 ? "HR" : args[user + 1];
+			if (user >= 0)
+				args.RemoveRange(user, 2);
+			OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
 			DataConnectionSupport support = (DataConnectionSupport)factory.CreateObject(typeof(DataConnectionSupport));
-			support.ConnectionString = "Data Source=" + Part003.CreateSampleServer() + ";User Id=HR";
+			support.ConnectionString = "Data Source=" + server + ";User Id=" + userId;
 			Devart.Data.Oracle.Vs.DDEX.OracleDataObjectEnumerator enumerator = new Devart.Data.Oracle.Vs.DDEX.OracleDataObjectEnumerator();
 			enumerator.Connection = new DataConnection(support);
 			object[] restrictions = args.Skip(1).Select(value => value == "-" ? null : (object)value).ToArray();

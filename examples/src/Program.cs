@@ -23,6 +23,7 @@ namespace Examples
 			{ "package-wizard", Part003.PackageWizard },
 			{ "factory", Part004.Factory },
 			{ "package", Part008.Package },
+			{ "connection", Part008.Connection },
 			{ "schema", Part008.Schema },
 			{ "value-editor", Part008.ValueEditor },
 			{ "name-dialog", Part008.NameDialog },
@@ -42,7 +43,15 @@ namespace Examples
 			}
 			string[] rest = new string[args.Length - 1];
 			Array.Copy(args, 1, rest, 0, rest.Length);
-			verb(rest);
+			try
+			{
+				verb(rest);
+			}
+			catch (ArgumentException ex)
+			{
+				Console.Error.WriteLine(ex.Message);
+				return 2;
+			}
 			return 0;
 		}
 	}

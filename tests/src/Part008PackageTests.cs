@@ -115,6 +115,35 @@ namespace Tests
 			Assert.Empty(next.Ide.Toolbox.Items);
 		}
 
+		/// <summary>
+		/// The provider's add-in with two components of an assembly that cannot be loaded listed
+		/// first.
+		/// </summary>
+		private class MissingAssemblyAddin : Devart.Data.Oracle.Addin.OracleAddin
+		{
+			public MissingAssemblyAddin(EnvDTE._DTE dte)
+				: base(dte)
+			{
+			}
+
+			internal override Devart.Common.Addin.AddinInfo GetProviderInfo()
+			{
+				Devart.Common.Addin.AddinInfo info = base.GetProviderInfo();
+				info.Keywords = new[] { "Missing.First, Missing.Assembly", "Missing.Second, Missing.Assembly" }.Concat(info.Keywords).ToArray();
+				return info;
+			}
+		}
+
+		[Fact]
+		public void ToolboxItemsSkipAnAssemblyThatCannotBeLoaded()
+		{
+			Sample.ResetRegistry();
+			DteModel ide = Sample.Solution();
+			var uiService = (System.Windows.Forms.Design.IUIService)ide.Services.GetService(typeof(System.Windows.Forms.Design.IUIService));
+			Assert.Null(WinFormsDriver.WhileShown(() => new MissingAssemblyAddin((EnvDTE._DTE)ide.Dte).OnLoad(uiService), WinFormsDriver.AllText));
+			Assert.Equal(6, ide.Toolbox.Items.Count);
+		}
+
 		[Fact]
 		public void LicenseFileKeepsItsLinesAndDesignerReferenceGetsVersions()
 		{

@@ -44,6 +44,26 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ConnectionControlShowsAndWritesTheConnectionString()
+		{
+			OracleProviderObjectFactory factory = new OracleProviderObjectFactory();
+			DataConnectionProperties properties = (DataConnectionProperties)factory.CreateObject(typeof(DataConnectionProperties));
+			DataConnectionUIControl control = (DataConnectionUIControl)factory.CreateObject(typeof(DataConnectionUIControl));
+			properties.Parse("Data Source=mine.db;User Id=SHOP");
+			control.Initialize(properties);
+			control.LoadProperties();
+			TextBox[] boxes = control.Controls[0].Controls.OfType<TextBox>().ToArray();
+			Assert.Equal(new[] { "mine.db", "SHOP", "" }, boxes.Select(box => box.Text));
+			Assert.True(boxes[2].UseSystemPasswordChar);
+
+			boxes[1].Text = "SALES";
+			boxes[2].Text = "secret";
+			Assert.Equal("data source=mine.db;user id=SALES;Password=secret", properties.ToFullString());
+			boxes[2].Text = "";
+			Assert.Equal("data source=mine.db;user id=SALES", properties.ToFullString());
+		}
+
+		[Fact]
 		public void RootAndRoutineCollections()
 		{
 			Dictionary<string, object> root = Enumerate("Root").Single();
@@ -126,7 +146,9 @@ namespace Tests
 				string message = WinFormsDriver.WhileShown(() => rows.Rows[0]["String Value"] = "abc", form => form != editor ? WinFormsDriver.AllText(form) : null);
 				Assert.NotNull(message);
 				Assert.Equal("1.5", rows.Rows[0]["String Value"]);
-				Sample.Find<Button>(editor, button => button.Text == "OK").PerformClick();
+				Button ok = Sample.Find<Button>(editor, button => button.Text == "OK");
+				Assert.True(editor.ClientRectangle.Contains(editor.RectangleToClient(ok.RectangleToScreen(ok.ClientRectangle))));
+				ok.PerformClick();
 			}
 			Assert.Equal(new object[] { 1.5m, 7m }, new[] { parameter[0], parameter[1] });
 		}

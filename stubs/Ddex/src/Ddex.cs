@@ -75,12 +75,35 @@ namespace Microsoft.VisualStudio.Data
 		public abstract bool Open(bool doPromptCheck);
 	}
 
+	/// <summary>
+	/// The provider's part of the Add Connection dialog: the IDE hands it the connection properties,
+	/// then asks it to show them; the control writes what is typed back into them.
+	/// </summary>
 	public class DataConnectionUIControl : UserControl
 	{
+		public DataConnectionProperties ConnectionProperties { get; private set; }
+
+		public virtual void Initialize(DataConnectionProperties connectionProperties)
+		{
+			ConnectionProperties = connectionProperties;
+		}
+
+		public virtual void LoadProperties()
+		{
+		}
 	}
 
-	public class DataConnectionProperties
+	/// <summary>
+	/// A connection's properties by name; the whole connection string is parsed into them and made
+	/// from them.
+	/// </summary>
+	public abstract class DataConnectionProperties
 	{
+		public abstract object this[string propertyName] { get; set; }
+
+		public abstract void Parse(string connectionString);
+
+		public abstract string ToFullString();
 	}
 }
 
@@ -125,8 +148,43 @@ namespace Microsoft.VisualStudio.Data.AdoDotNet
 		}
 	}
 
+	/// <summary>
+	/// The connection properties of an ADO.NET provider, kept by its connection string builder.
+	/// </summary>
 	public class AdoDotNetConnectionProperties : DataConnectionProperties
 	{
+		public AdoDotNetConnectionProperties(DbConnectionStringBuilder connectionStringBuilder)
+		{
+			ConnectionStringBuilder = connectionStringBuilder;
+		}
+
+		public DbConnectionStringBuilder ConnectionStringBuilder { get; private set; }
+
+		public override object this[string propertyName]
+		{
+			get
+			{
+				object value;
+				return ConnectionStringBuilder.TryGetValue(propertyName, out value) ? value : null;
+			}
+			set
+			{
+				if (value == null || value as string == "")
+					ConnectionStringBuilder.Remove(propertyName);
+				else
+					ConnectionStringBuilder[propertyName] = value;
+			}
+		}
+
+		public override void Parse(string connectionString)
+		{
+			ConnectionStringBuilder.ConnectionString = connectionString;
+		}
+
+		public override string ToFullString()
+		{
+			return ConnectionStringBuilder.ConnectionString;
+		}
 	}
 
 	public class AdoDotNetDataTableReader : DataReader

@@ -304,7 +304,7 @@ namespace Devart.Common.Addin
                   assembly = null;
                 }
               }
-              assemblies.Add(assemblyName, assembly);
+              assemblies[assemblyName] = assembly;
             }
 
             if (assembly != null)

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace Devart.Common.Design
@@ -17,15 +16,15 @@ namespace Devart.Common.Design
     {
       this.parameter = parameter;
       Text = "Value of " + ((IDataParameter)parameter).ParameterName;
-      Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
-      Button ok = new Button { Text = "OK", Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(390, 8) };
-      Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Top | AnchorStyles.Right, Location = new Point(471, 8) };
+      FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(4) };
+      Button ok = new Button { Text = "OK" };
+      Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
       ok.Click += delegate
       {
         SaveValue();
         DialogResult = DialogResult.OK;
       };
-      buttons.Controls.AddRange(new Control[] { ok, cancel });
+      buttons.Controls.AddRange(new Control[] { cancel, ok });
       Controls.Add(buttons);
       AcceptButton = ok;
       CancelButton = cancel;
