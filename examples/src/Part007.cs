@@ -1,98 +1,174 @@
 using System;
-using System.Collections.Generic;
-using System.Data.Entity.Core.Metadata.Edm;
-using System.Data.Entity.Migrations.Model;
-using System.Data.Entity.Migrations.Sql;
-using System.Threading;
-using Devart.Common.Entity;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Migrations;
+using System.Data.Entity.Migrations.Design;
+using System.Data.Entity.Migrations.Infrastructure;
+using System.IO;
+using System.IO.Compression;
+using System.Xml;
+using Devart.Data.Oracle.Entity;
 using Devart.Data.Oracle.Entity.Migrations;
 
 namespace Examples
 {
 	/// <summary>
-	/// 7.1 and 7.2, the EF6 host's part: migrate [--tablespace TS] [--unlogged] [--bitmap]
-	/// [--reverse] [--index-set SET] [--sequence NAME] [--drop-sequence true|false] [--script]
-	/// [--pause SECONDS] builds a migration through EF6's operation classes, with the options as
-	/// anonymous arguments, and prints its statements; then, after the pause, the drops.
+	/// 7.1 and 7.2, the EF6 host's part: migrate [--script] runs the blog migrations through EF6's
+	/// migrator and prints the script it makes; with --script, the script EF's tools make
+	/// (ToolingFacade.ScriptUpdate, what Update-Database -Script runs).
 	/// </summary>
 	internal static class Part007
 	{
+		private const string ConnectionString = "Data Source=blogs.db;User Id=HR";
+
 		public static void Migrate(string[] args)
 		{
-			var options = new Dictionary<string, string>();
-			for (int i = 0; i < args.Length; i++)
-				options[args[i]] = i + 1 < args.Length && !args[i + 1].StartsWith("--") ? args[++i] : "true";
-			Func<string, string> option = name => options.TryGetValue(name, out string value) ? value : null;
-
-			var blogs = new CreateTableOperation("dbo.Blogs", new OracleCreateTableConfiguration
+			if (args.Length > 0 && args[0] == "--script")
 			{
-				Tablespace = option("--tablespace"),
-				Unlogged = option("--unlogged") != null,
-				IdentitySequenceName = option("--sequence")
-			});
-			blogs.Columns.Add(new ColumnModel(PrimitiveTypeKind.Int32) { Name = "Id", IsNullable = false, IsIdentity = true });
-			blogs.Columns.Add(new ColumnModel(PrimitiveTypeKind.String) { Name = "Title", MaxLength = 200, IsNullable = false, DefaultValue = "untitled" });
-			blogs.Columns.Add(new ColumnModel(PrimitiveTypeKind.Decimal) { Name = "Rating", Precision = 5, Scale = 2 });
-			blogs.PrimaryKey = new AddPrimaryKeyOperation { Name = "PK_Blogs" };
-			blogs.PrimaryKey.Columns.Add("Id");
+				string directory = AppDomain.CurrentDomain.BaseDirectory;
+				using (ToolingFacade facade = new ToolingFacade("Examples", "Examples", typeof(BlogMigrations).FullName, directory,
+					Path.Combine(directory, "Examples.exe.config"), null, new DbConnectionInfo(ConnectionString, OracleProviderServices.ProviderInvariantName)))
+					Console.Write(facade.ScriptUpdate(null, null, false));
+			}
+			else
+				Console.Write(new MigratorScriptingDecorator(new DbMigrator(new BlogMigrations())).ScriptUpdate(null, null));
+		}
 
-			var posts = new CreateTableOperation("dbo.Posts");
-			posts.Columns.Add(new ColumnModel(PrimitiveTypeKind.Guid) { Name = "Id", IsNullable = false, IsIdentity = true });
-			posts.Columns.Add(new ColumnModel(PrimitiveTypeKind.Int32) { Name = "BlogId", IsNullable = false });
-			posts.Columns.Add(new ColumnModel(PrimitiveTypeKind.String) { Name = "Body" });
-			posts.PrimaryKey = new AddPrimaryKeyOperation { Name = "PK_Posts" };
-			posts.PrimaryKey.Columns.Add("Id");
+		public class Blog
+		{
+			public int Id { get; set; }
 
-			var foreignKey = new AddForeignKeyOperation { Name = "FK_Posts_Blogs", DependentTable = "dbo.Posts", PrincipalTable = "dbo.Blogs", CascadeDelete = true };
-			foreignKey.DependentColumns.Add("BlogId");
-			foreignKey.PrincipalColumns.Add("Id");
+			public string Title { get; set; }
 
-			var blogIndex = new CreateIndexOperation(new OracleCreateIndexConfiguration
-			{
-				IsBitmap = option("--bitmap") != null,
-				Reversed = option("--reverse") != null
-			}) { Table = "dbo.Posts", Name = "IX_Posts_BlogId" };
-			blogIndex.Columns.Add("BlogId");
+			public decimal? Rating { get; set; }
+		}
 
-			string indexSet = option("--index-set") ?? "BLOG_SET";
-			var titleIndex = new CreateIndexOperation(new OracleCreateIndexConfiguration { CtxIndexSet = indexSet, CtxIndexSetColumns = "Rating" })
-				{ Table = "dbo.Blogs", Name = "IX_Blogs_Title" };
-			titleIndex.Columns.Add("Title");
+		public class Post
+		{
+			public int Id { get; set; }
 
-			bool? dropSequence = option("--drop-sequence") == null ? (bool?)null : bool.Parse(option("--drop-sequence"));
-			var drops = new MigrationOperation[]
-			{
-				new DropIndexOperation(new OracleDropIndexConfiguration { CtxIndexSet = indexSet, Force = true }) { Table = "dbo.Blogs", Name = "IX_Blogs_Title" },
-				new DropIndexOperation { Table = "dbo.Posts", Name = "IX_Posts_BlogId" },
-				new DropForeignKeyOperation { Name = "FK_Posts_Blogs", DependentTable = "dbo.Posts" },
-				new DropTableOperation("dbo.Posts"),
-				new DropTableOperation("dbo.Blogs", new OracleDropTableConfiguration { IdentitySequenceDroppingEnabled = dropSequence, IdentitySequenceName = option("--sequence") })
-			};
+			public int BlogId { get; set; }
 
-			RuntimeEnvironment.DesignTime = option("--script") != null;
-			var runner = new ScriptUpdateRunner(new OracleMigrationSqlGenerator());
-			runner.Print(new MigrationOperation[] { blogs, posts, foreignKey, blogIndex, titleIndex });
-			Thread.Sleep(TimeSpan.FromSeconds(double.Parse(option("--pause") ?? "0")));
-			runner.Print(drops);
+			public string Body { get; set; }
 		}
 
 		/// <summary>
-		/// Plays the EF tools' script runner, whose name in the stack tells the generator that a
-		/// script is being written.
+		/// The blogs' context after both migrations: the second one drops the posts.
 		/// </summary>
-		private class ScriptUpdateRunner
+		[DbConfigurationType(typeof(OracleEntityConfiguration))]
+		public class BlogContext : DbContext
 		{
-			private readonly MigrationSqlGenerator generator;
+			public DbSet<Blog> Blogs { get; set; }
 
-			public ScriptUpdateRunner(MigrationSqlGenerator generator)
+			protected override void OnModelCreating(DbModelBuilder modelBuilder)
 			{
-				this.generator = generator;
+				Configure(modelBuilder, typeof(Blog));
 			}
 
-			public void Print(IEnumerable<MigrationOperation> operations)
+			internal static void Configure(DbModelBuilder modelBuilder, params Type[] entities)
 			{
-				foreach (MigrationStatement statement in generator.Generate(operations, "Oracle12"))
-					Console.WriteLine(statement.Sql);
+				foreach (Type entity in entities)
+					modelBuilder.RegisterEntityType(entity);
+				modelBuilder.Entity<Blog>().Property(blog => blog.Title).IsRequired().HasMaxLength(200);
+			}
+
+			/// <summary>
+			/// The model as the migration tools store it in each migration: the EDMX, compressed.
+			/// </summary>
+			internal static string CompressedModel(params Type[] entities)
+			{
+				DbModelBuilder modelBuilder = new DbModelBuilder();
+				Configure(modelBuilder, entities);
+				DbModel model = modelBuilder.Build(new DbProviderInfo(OracleProviderServices.ProviderInvariantName, "Oracle12"));
+				using (MemoryStream stream = new MemoryStream())
+				{
+					using (GZipStream gzip = new GZipStream(stream, CompressionMode.Compress))
+					using (XmlWriter writer = XmlWriter.Create(gzip))
+						EdmxWriter.WriteEdmx(model, writer);
+					return Convert.ToBase64String(stream.ToArray());
+				}
+			}
+		}
+
+		/// <summary>
+		/// The migrations' configuration: Oracle SQL from this provider's generator.
+		/// </summary>
+		public class BlogMigrations : DbMigrationsConfiguration<BlogContext>
+		{
+			public BlogMigrations()
+			{
+				SetSqlGenerator(OracleProviderServices.ProviderInvariantName, new OracleMigrationSqlGenerator());
+				TargetDatabase = new DbConnectionInfo(ConnectionString, OracleProviderServices.ProviderInvariantName);
+			}
+		}
+
+		/// <summary>
+		/// Blogs and posts, with the table and index options as anonymous arguments.
+		/// </summary>
+		public class CreateBlogs : DbMigration, IMigrationMetadata
+		{
+			public override void Up()
+			{
+				CreateTable("dbo.Blogs", c => new
+				{
+					Id = c.Int(nullable: false, identity: true),
+					Title = c.String(nullable: false, maxLength: 200, defaultValue: "untitled"),
+					Rating = c.Decimal(precision: 5, scale: 2)
+				}, new OracleCreateTableConfiguration { Tablespace = "USERS", Unlogged = true, IdentitySequenceName = "BLOG_IDS" })
+					.PrimaryKey(t => t.Id);
+				CreateTable("dbo.Posts", c => new
+				{
+					Id = c.Int(nullable: false, identity: true),
+					BlogId = c.Int(nullable: false),
+					Body = c.String()
+				})
+					.PrimaryKey(t => t.Id)
+					.ForeignKey("dbo.Blogs", t => t.BlogId, cascadeDelete: true);
+				CreateIndex("dbo.Posts", "BlogId", name: "IX_Posts_BlogId", anonymousArguments: new OracleCreateIndexConfiguration { IsBitmap = true, Reversed = true });
+				CreateIndex("dbo.Blogs", "Title", name: "IX_Blogs_Title", anonymousArguments: new OracleCreateIndexConfiguration { CtxIndexSet = "BLOG_SET", CtxIndexSetColumns = "Rating" });
+			}
+
+			string IMigrationMetadata.Id
+			{
+				get { return "202601010000000_CreateBlogs"; }
+			}
+
+			string IMigrationMetadata.Source
+			{
+				get { return null; }
+			}
+
+			string IMigrationMetadata.Target
+			{
+				get { return BlogContext.CompressedModel(typeof(Blog), typeof(Post)); }
+			}
+		}
+
+		/// <summary>
+		/// Drops the title index with its index set, and the posts with their identity sequence.
+		/// </summary>
+		public class DropPosts : DbMigration, IMigrationMetadata
+		{
+			public override void Up()
+			{
+				DropIndex("dbo.Blogs", "IX_Blogs_Title", new OracleDropIndexConfiguration { CtxIndexSet = "BLOG_SET", Force = true });
+				DropForeignKey("dbo.Posts", "BlogId", "dbo.Blogs");
+				DropTable("dbo.Posts", new OracleDropTableConfiguration { IdentitySequenceDroppingEnabled = true });
+			}
+
+			string IMigrationMetadata.Id
+			{
+				get { return "202601020000000_DropPosts"; }
+			}
+
+			string IMigrationMetadata.Source
+			{
+				get { return null; }
+			}
+
+			string IMigrationMetadata.Target
+			{
+				get { return BlogContext.CompressedModel(typeof(Blog)); }
 			}
 		}
 	}

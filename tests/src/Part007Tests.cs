@@ -169,34 +169,39 @@ namespace Tests
 		[Fact]
 		public void ScriptModeEndsStatementsWithDelimiterAndHeadsBatchAfterPause()
 		{
-			var generator = new OracleMigrationStatementGenerator(DateTime.UtcNow.AddSeconds(-9));
-			RuntimeEnvironment.DesignTime = true;
+			AppDomain tools = AppDomain.CreateDomain("MigrationsToolingFacadeTest", null, AppDomain.CurrentDomain.SetupInformation);
 			try
 			{
-				List<string> first = ScriptUpdateRunner.Run(generator, new DropTableOperation("A"), new DropTableOperation("B"));
-				List<string> second = ScriptUpdateRunner.Run(generator, new DropTableOperation("C"));
-
+				tools.DoCallBack(ScriptUpdateRunner.Run);
+				var first = (string[])tools.GetData("first");
 				Assert.StartsWith("-- Migration script for Oracle12, generated ", first[0]);
 				Assert.EndsWith("\nDROP TABLE \"A\"\n/\n", first[0]);
 				Assert.Equal("DROP TABLE \"B\"\n/\n", first[1]);
-				Assert.Equal("DROP TABLE \"C\"\n/\n", second[0]);
-				Assert.Equal("DROP TABLE \"C\"", Generate(new DropTableOperation("C"))[0]);
+				Assert.Equal(new[] { "DROP TABLE \"C\"\n/\n" }, tools.GetData("second"));
 			}
 			finally
 			{
-				RuntimeEnvironment.DesignTime = false;
+				AppDomain.Unload(tools);
 			}
-			Assert.Equal("DROP TABLE \"A\"", generator.GenerateStatements(new[] { new DropTableOperation("A") }, new OracleProviderManifest("x")).Single().Sql);
+			Assert.Equal("DROP TABLE \"C\"", Generate(new DropTableOperation("C"))[0]);
 		}
 
 		/// <summary>
-		/// Named as the EF tools' script runner, whose name in the stack marks script output.
+		/// Named as the EF tools' script runner, whose name in the stack marks script output; run in
+		/// an application domain named as the one the EF tools create.
 		/// </summary>
 		private static class ScriptUpdateRunner
 		{
-			public static List<string> Run(OracleMigrationStatementGenerator generator, params MigrationOperation[] operations)
+			public static void Run()
 			{
-				return generator.GenerateStatements(operations, new OracleProviderManifest("Oracle12")).Select(statement => statement.Sql).ToList();
+				var generator = new OracleMigrationStatementGenerator(DateTime.UtcNow.AddSeconds(-9));
+				AppDomain.CurrentDomain.SetData("first", Statements(generator, new DropTableOperation("A"), new DropTableOperation("B")));
+				AppDomain.CurrentDomain.SetData("second", Statements(generator, new DropTableOperation("C")));
+			}
+
+			private static string[] Statements(OracleMigrationStatementGenerator generator, params MigrationOperation[] operations)
+			{
+				return generator.GenerateStatements(operations, new OracleProviderManifest("Oracle12")).Select(statement => statement.Sql).ToArray();
 			}
 		}
 	}

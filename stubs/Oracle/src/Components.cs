@@ -1,5 +1,5 @@
 // Stand-in for the provider's Oracle components that design-time code names: the data set
-// component and the data adapter.
+// component, the data adapter, and the provider factory that EF reaches through a connection.
 using System.Data;
 using System.Data.Common;
 
@@ -18,6 +18,16 @@ namespace Devart.Data.Oracle
 		public OracleDataAdapter(string selectCommandText, OracleConnection connection)
 		{
 			SelectCommand = new OracleCommand(selectCommandText, connection);
+		}
+	}
+
+	public sealed class OracleProviderFactory : DbProviderFactory
+	{
+		public static readonly OracleProviderFactory Instance = new OracleProviderFactory();
+
+		public override DbConnection CreateConnection()
+		{
+			return new OracleConnection();
 		}
 	}
 }

@@ -209,6 +209,11 @@ namespace Devart.Data.Oracle
 			return new OracleCommand(null, this);
 		}
 
+		protected override DbProviderFactory DbProviderFactory
+		{
+			get { return OracleProviderFactory.Instance; }
+		}
+
 		private string Setting(params string[] keys)
 		{
 			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();

@@ -1,3 +1,5 @@
+using System;
+
 namespace Devart.Common.Entity
 {
   internal enum ExecutionMode
@@ -7,22 +9,15 @@ namespace Devart.Common.Entity
   }
 
   /// <summary>
-  /// Tells whether the provider runs inside an application or inside a design-time host (the IDE
-  /// or the EF tools), which sets the mode when it loads the provider.
+  /// Tells whether the provider runs inside an application or inside a design-time host: EF's
+  /// tools (Update-Database and the other migration commands) run migrations in an application
+  /// domain of their own, whose name begins with "MigrationsToolingFacade".
   /// </summary>
-  public static class RuntimeEnvironment
+  internal static class RuntimeEnvironment
   {
-    private static bool _designTime;
-
-    public static bool DesignTime
-    {
-      get { return _designTime; }
-      set { _designTime = value; }
-    }
-
     internal static ExecutionMode GetExecutionMode()
     {
-      return _designTime ? ExecutionMode.DesignTime : ExecutionMode.RunTime;
+      return AppDomain.CurrentDomain.FriendlyName.StartsWith("MigrationsToolingFacade", StringComparison.Ordinal) ? ExecutionMode.DesignTime : ExecutionMode.RunTime;
     }
   }
 }

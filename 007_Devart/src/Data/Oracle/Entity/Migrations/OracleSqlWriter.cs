@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity.Core.Common.CommandTrees;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Migrations.Model;
 using System.Globalization;
@@ -85,6 +86,10 @@ namespace Devart.Data.Oracle.Entity.Migrations
           break;
         case SqlOperation sql:
           script.AddStatement(sql.Sql);
+          break;
+        case HistoryOperation history:
+          foreach (DbModificationCommandTree commandTree in history.CommandTrees)
+            WriteHistoryCommand(commandTree, script);
           break;
         default:
           throw new NotSupportedException(string.Format("The migration operation {0} is not supported by the Oracle migration SQL generator.", operation.GetType().Name));
@@ -187,6 +192,73 @@ namespace Devart.Data.Oracle.Entity.Migrations
         CtxDdlBuilder dropSet = new CtxDdlBuilder("DROP_INDEX_SET");
         dropSet.AddStringArgument(config.CtxIndexSet);
         script.AddStatement(dropSet.ToString());
+      }
+    }
+
+    /// <summary>
+    /// A row of the migrations history is inserted, or deleted when a migration is reverted. A
+    /// binary value (the compressed model) is longer than an Oracle SQL literal may be, so a row
+    /// that has one is inserted with empty BLOBs by a PL/SQL block that then appends the bytes in
+    /// pieces.
+    /// </summary>
+    private static void WriteHistoryCommand(DbModificationCommandTree commandTree, SqlScript script)
+    {
+      EntitySetBase entitySet = ((DbScanExpression)commandTree.Target.Expression).Target;
+      string table = QuoteName(entitySet.Schema == null ? entitySet.Table : entitySet.Schema + "." + entitySet.Table);
+      if (commandTree is DbDeleteCommandTree delete)
+      {
+        script.AddStatement("DELETE FROM " + table + " WHERE " + Condition(delete.Predicate));
+        return;
+      }
+      if (!(commandTree is DbInsertCommandTree insert))
+        throw new NotSupportedException(string.Format("The history command {0} is not supported by the Oracle migration SQL generator.", commandTree.GetType().Name));
+
+      List<DbSetClause> clauses = insert.SetClauses.Cast<DbSetClause>().ToList();
+      List<object> values = clauses.Select(clause => clause.Value is DbConstantExpression constant ? constant.Value : null).ToList();
+      string sql = "INSERT INTO " + table + " (" + string.Join(", ", clauses.Select(clause => Condition(clause.Property))) + ")\n  VALUES ("
+        + string.Join(", ", values.Select(value => value == null ? "NULL" : value is byte[] ? "EMPTY_BLOB()" : Literal(value))) + ")";
+      List<int> blobs = Enumerable.Range(0, values.Count).Where(i => values[i] is byte[]).ToList();
+      if (blobs.Count == 0)
+      {
+        script.AddStatement(sql);
+        return;
+      }
+
+      var block = new StringBuilder("DECLARE\n");
+      foreach (int i in blobs)
+        block.Append("  value").Append(i).Append(" BLOB;\n");
+      block.Append("BEGIN\n  ").Append(sql).Append("\n  RETURNING ").Append(string.Join(", ", blobs.Select(i => Condition(clauses[i].Property))))
+        .Append(" INTO ").Append(string.Join(", ", blobs.Select(i => "value" + i))).Append(";\n");
+      foreach (int i in blobs)
+      {
+        byte[] bytes = (byte[])values[i];
+        for (int offset = 0; offset < bytes.Length; offset += 2000)
+        {
+          int length = Math.Min(2000, bytes.Length - offset);
+          block.Append("  DBMS_LOB.WRITEAPPEND(value").Append(i).Append(", ").Append(length).Append(", HEXTORAW('")
+            .Append(BitConverter.ToString(bytes, offset, length).Replace("-", "")).Append("'));\n");
+        }
+      }
+      script.AddStatement(block.Append("END;").ToString());
+    }
+
+    /// <summary>
+    /// The conditions of the history commands: columns compared with values, joined by AND.
+    /// </summary>
+    private static string Condition(DbExpression expression)
+    {
+      switch (expression)
+      {
+        case DbAndExpression and:
+          return Condition(and.Left) + " AND " + Condition(and.Right);
+        case DbComparisonExpression comparison when comparison.ExpressionKind == DbExpressionKind.Equals:
+          return Condition(comparison.Left) + " = " + Condition(comparison.Right);
+        case DbPropertyExpression property:
+          return Quote(property.Property.Name);
+        case DbConstantExpression constant:
+          return Literal(constant.Value);
+        default:
+          throw new NotSupportedException(string.Format("The history condition {0} is not supported by the Oracle migration SQL generator.", expression.ExpressionKind));
       }
     }
 
