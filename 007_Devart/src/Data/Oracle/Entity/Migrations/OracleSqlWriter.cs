@@ -234,9 +234,9 @@ namespace Devart.Data.Oracle.Entity.Migrations
         byte[] bytes = (byte[])values[i];
         for (int offset = 0; offset < bytes.Length; offset += 2000)
         {
-          int length = Math.Min(2000, bytes.Length - offset);
-          block.Append("  DBMS_LOB.WRITEAPPEND(value").Append(i).Append(", ").Append(length).Append(", HEXTORAW('")
-            .Append(BitConverter.ToString(bytes, offset, length).Replace("-", "")).Append("'));\n");
+          byte[] piece = new byte[Math.Min(2000, bytes.Length - offset)];
+          Array.Copy(bytes, offset, piece, 0, piece.Length);
+          block.Append("  DBMS_LOB.WRITEAPPEND(value").Append(i).Append(", ").Append(piece.Length).Append(", ").Append(Literal(piece)).Append(");\n");
         }
       }
       script.AddStatement(block.Append("END;").ToString());
