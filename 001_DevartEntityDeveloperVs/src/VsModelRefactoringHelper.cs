@@ -62,7 +62,13 @@ namespace Devart.EntityDeveloper.Vs
                   if (success)
                   {
                     foreach (RefactoringCodeObject refactoringObject in kvp.Value)
-                      RenameElement(findMemberByName(codeElementEnum.Children, vsCMElement.vsCMElementVariable, refactoringObject.Name) as CodeElement2, ModelUtils.GetEscapedString(refactoringObject.NewName, provider));
+                    {
+                      // A namespace is located by the enum's new name, as for a class.
+                      if (refactoringObject.Kind == RefactoringCodeKind.Namespace)
+                        RenameElement(FindNamespace(projectItem, ModelUtils.GetEscapedString(kvp.Key.NewName, provider)), ModelUtils.GetEscapedString(refactoringObject.NewName, provider));
+                      else
+                        RenameElement(findMemberByName(codeElementEnum.Children, vsCMElement.vsCMElementVariable, refactoringObject.Name) as CodeElement2, ModelUtils.GetEscapedString(refactoringObject.NewName, provider));
+                    }
                   }
                   break;
                 case RefactoringCodeKind.PropertyName:

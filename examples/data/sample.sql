@@ -1,5 +1,6 @@
 -- Sample "server" for the examples and tests: two users, object types with a nested object
--- attribute, a collection attribute and overloaded member functions, and a package with
+-- attribute, a collection attribute, two attributes whose names differ only in case,
+-- overloaded member functions and a static function, and a package with
 -- procedures and functions with IN, OUT and IN OUT parameters.
 INSERT INTO all_users VALUES ('HR', 101, '2024-01-01'), ('SCOTT', 102, '2024-01-01');
 
@@ -15,6 +16,7 @@ INSERT INTO all_type_attrs VALUES
   ('HR', 'ADDRESS_T', 'STREET', NULL, NULL, 'VARCHAR2', 40, NULL, NULL, 1),
   ('HR', 'ADDRESS_T', 'CITY', NULL, NULL, 'VARCHAR2', 30, NULL, NULL, 2),
   ('HR', 'ADDRESS_T', 'ZIP_CODE', NULL, NULL, 'NUMBER', 22, 5, 0, 3),
+  ('HR', 'ADDRESS_T', 'Zip_Code', NULL, NULL, 'NUMBER', 22, 5, 0, 4),
   ('HR', 'PERSON_T', 'PERSON_ID', NULL, NULL, 'NUMBER', 22, 10, 0, 1),
   ('HR', 'PERSON_T', 'FIRST_NAME', NULL, NULL, 'VARCHAR2', 30, NULL, NULL, 2),
   ('HR', 'PERSON_T', 'BIRTH_DATE', NULL, NULL, 'DATE', 7, NULL, NULL, 3),
@@ -23,8 +25,10 @@ INSERT INTO all_type_attrs VALUES
   ('SCOTT', 'DEPT_T', 'DEPTNO', NULL, NULL, 'NUMBER', 22, 2, 0, 1),
   ('SCOTT', 'DEPT_T', 'DNAME', NULL, NULL, 'VARCHAR2', 14, NULL, NULL, 2);
 
--- Member functions of PERSON_T (FORMAT_NAME is overloaded) and a member procedure.
+-- Member functions of PERSON_T (FORMAT_NAME is overloaded), a member procedure and a static
+-- function of ADDRESS_T (no SELF).
 INSERT INTO all_arguments (owner, object_name, package_name, overload, argument_name, position, data_type, in_out, data_length, data_precision, data_scale, type_owner, type_name) VALUES
+  ('HR', 'DEFAULT_CITY', 'ADDRESS_T', NULL, NULL, 0, 'VARCHAR2', 'OUT', NULL, NULL, NULL, NULL, NULL),
   ('HR', 'GET_AGE', 'PERSON_T', NULL, NULL, 0, 'NUMBER', 'OUT', 22, NULL, NULL, NULL, NULL),
   ('HR', 'GET_AGE', 'PERSON_T', NULL, 'SELF', 1, 'OBJECT', 'IN', NULL, NULL, NULL, 'HR', 'PERSON_T'),
   ('HR', 'FORMAT_NAME', 'PERSON_T', '1', NULL, 0, 'VARCHAR2', 'OUT', NULL, NULL, NULL, NULL, NULL),

@@ -166,9 +166,14 @@ namespace Tests
 			Sample.Write(file, "using System;\nnamespace Shop.Model\n{\n  public enum Status { Open, Closed }\n  public class Order\n  {\n    public int Id { get; set; }\n"
 				+ "    public Status State { get; set; }\n    public override string ToString() { return \"Order \" + this.Id + (State == Status.Open ? \"\" : \"!\"); }\n  }\n"
 				+ "  public class Customer { public int Id { get; set; } }\n}\n");
+			string kinds = Path.Combine(ide.Project("App").Folder, "Kinds.cs");
+			Sample.Write(kinds, "namespace Shop.Kinds\n{\n  public enum Kind { Small, Large }\n}\n");
 			EnvDTE.ProjectItem item = (EnvDTE.ProjectItem)ide.Project("App").Proxy.ProjectItems.Item("Model.cs");
-			VsModelRefactoringHelper.Refactoring(new List<EnvDTE.ProjectItem> { item }, new List<RefactoringCodeObject>
+			EnvDTE.ProjectItem kindsItem = (EnvDTE.ProjectItem)ide.Project("App").Proxy.ProjectItems.Item("Kinds.cs");
+			VsModelRefactoringHelper.Refactoring(new List<EnvDTE.ProjectItem> { item, kindsItem }, new List<RefactoringCodeObject>
 			{
+				new RefactoringCodeObject { Kind = RefactoringCodeKind.EnumName, Name = "Kind", NewName = "Size" },
+				new RefactoringCodeObject { Kind = RefactoringCodeKind.Namespace, Name = "Shop.Kinds", NewName = "Shop.Sizes", ParentName = "Size" },
 				new RefactoringCodeObject { Kind = RefactoringCodeKind.ClassName, Name = "Order", NewName = "PurchaseOrder" },
 				new RefactoringCodeObject { Kind = RefactoringCodeKind.PropertyName, Name = "Id", NewName = "OrderId", ParentName = "PurchaseOrder" },
 				new RefactoringCodeObject { Kind = RefactoringCodeKind.Namespace, Name = "Shop.Model", NewName = "Shop.Data", ParentName = "PurchaseOrder" },
@@ -178,6 +183,7 @@ namespace Tests
 			Assert.Equal("using System;\nnamespace Shop.Data\n{\n  public enum Status { Pending, Closed }\n  public class PurchaseOrder\n  {\n    public int OrderId { get; set; }\n"
 				+ "    public Status State { get; set; }\n    public override string ToString() { return \"Order \" + this.OrderId + (State == Status.Pending ? \"\" : \"!\"); }\n  }\n"
 				+ "  public class Customer { public int Id { get; set; } }\n}\n", File.ReadAllText(file));
+			Assert.Equal("namespace Shop.Sizes\n{\n  public enum Size { Small, Large }\n}\n", File.ReadAllText(kinds));
 			Assert.False(VsModelRefactoringHelper.RenameElement(null, "X"));
 		}
 	}

@@ -71,6 +71,10 @@ namespace Tests
 			encryptor.TransformBlock(Plain, 0, 16, pieces, 0);
 			encryptor.TransformBlock(Plain, 16, 32, pieces, 16);
 			Assert.Equal(whole, pieces);
+			MemoryStream streamed = new MemoryStream();
+			using (CryptoStream stream = new CryptoStream(streamed, Transform(mode, true), CryptoStreamMode.Write))
+				stream.Write(Plain, 0, Plain.Length);
+			Assert.Equal(whole, streamed.ToArray());
 			Assert.NotEqual(Plain, whole);
 			Assert.Equal(Plain, Transform(mode, false).TransformFinalBlock(whole, 0, whole.Length));
 		}
@@ -165,7 +169,9 @@ namespace Tests
 			Assert.Contains("public string FormatName1(OracleConnection connection, decimal style)", person);
 			Assert.Contains("OracleObject.ExecuteMethod(this, connection, \"HR.PERSON_T\", \"FORMAT_NAME:2\", parameters)", person);
 			Assert.Contains("public void Move(OracleConnection connection, AddressT newAddress)", person);
-			Assert.True(File.Exists(Path.Combine(app, "AddressT.cs")));
+			string address = File.ReadAllText(Path.Combine(app, "AddressT.cs"));
+			Assert.Contains("oracleObjectOci[\"Zip_Code\"] = this.zipCode1;", address);
+			Assert.Contains("OracleObject.ExecuteMethod(this, connection, \"HR.ADDRESS_T\", \"DEFAULT_CITY\", parameters)", address);
 			string projectFile = File.ReadAllText(Path.Combine(app, "App.csproj"));
 			Assert.Contains("<Compile Include=\"PersonT.cs\" />", projectFile);
 			Assert.Contains("<Reference Include=\"Devart.Data.Oracle\" />", projectFile);
@@ -237,9 +243,10 @@ namespace Tests
 			{
 				wizard.Show();
 				wizard.ButtonNext.PerformClick();
+				wizard.GetOracleCommand().UseNullableTypes = true;
 				wizard.ButtonNext.PerformClick();
 				Sample.Find<RadioButton>(wizard.CurrentPage, button => button.Text == "U&pper").Checked = true;
-				Sample.Find<CheckBox>(wizard.CurrentPage, box => box.Text == "Use &Nullable types").Checked = true;
+				Assert.True(Sample.Find<CheckBox>(wizard.CurrentPage, box => box.Text == "Use &Nullable types").Checked);
 				Sample.Find<TextBox>(wizard.CurrentPage, box => box.Text == "VbApp").Text = "VbApp.Data";
 				wizard.ButtonNext.PerformClick();
 			}

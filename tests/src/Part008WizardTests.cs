@@ -17,7 +17,7 @@ namespace Tests
 			string folder = Path.Combine(solution.FullName, "Legacy");
 			Sample.Write(Path.Combine(folder, "Legacy.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\" />");
 			Sample.Write(Path.Combine(folder, "MsClient.cs"), "using System.Data.OracleClient;\nclass A { void M() { OracleCommand c = new OracleCommand();"
-				+ " c.Parameters.Add(\"p\", OracleType.DateTime); string s = \"OracleType.DateTime\"; } }\n");
+				+ " c.Parameters.Add(\"p\", OracleType.DateTime); c.Parameters.Add(new OracleParameter(OracleType.DateTime)); string s = \"OracleType.DateTime\"; } }\n");
 			Sample.Write(Path.Combine(folder, "Data", "Odp.cs"), "using Oracle.DataAccess.Client;\nusing Oracle.DataAccess.Types;\nclass B { void M() {"
 				+ " var p = new Oracle.DataAccess.Client.OracleParameter(\"p\", OracleDbType.Varchar2); OracleRefCursor r = null; } }\n");
 			Sample.Write(Path.Combine(folder, "Managed.vb"), "Imports Oracle.ManagedDataAccess.Client\nClass C\n  Sub M()\n    Dim p As New OracleParameter(\"p\", OracleDbType.NVarchar2)\n  End Sub\nEnd Class\n");
@@ -28,6 +28,8 @@ namespace Tests
 			return ide;
 		}
 
+		private static readonly System.Text.Encoding Ansi = System.Text.Encoding.GetEncoding(1252);
+
 		private static string Read(DteModel ide, string file)
 		{
 			return File.ReadAllText(Path.Combine(ide.Project("Legacy").Folder, file));
@@ -37,6 +39,7 @@ namespace Tests
 		public void MigrationWizardRewritesEachClientsCode()
 		{
 			DteModel ide = Legacy();
+			File.WriteAllText(Path.Combine(ide.Project("Legacy").Folder, "Ansi.cs"), "using System.Data.OracleClient;\n// Café\n", Ansi);
 			System.Diagnostics.Process.Start("ln", "-s missing.cs " + Path.Combine(ide.Project("Legacy").Folder, "Broken.cs")).WaitForExit();
 			string report;
 			using (OracleMigrationWizard wizard = new OracleMigrationWizard(ide.Dte))
@@ -45,14 +48,15 @@ namespace Tests
 				wizard.ButtonNext.PerformClick();
 				wizard.ButtonNext.PerformClick();
 				Assert.IsType<FinishPage>(wizard.CurrentPage);
-				Assert.Contains("3 files were successfully converted.\r\n1 errors encountered.", WinFormsDriver.AllText(wizard.CurrentPage));
+				Assert.Contains("4 files were successfully converted.\r\n1 errors encountered.", WinFormsDriver.AllText(wizard.CurrentPage));
 				Assert.False(wizard.ButtonCancel.Enabled);
 				Sample.Find<CheckBox>(wizard.CurrentPage).Checked = true;
 				report = WinFormsDriver.WhileShown(() => wizard.ButtonNext.PerformClick(), form => form != wizard ? WinFormsDriver.AllText(form) : null);
 			}
 
 			Assert.Equal("using Devart.Data.Oracle;\nclass A { void M() { OracleCommand c = new OracleCommand(); c.Parameters.Add(\"p\", OracleDbType.Date);"
-				+ " string s = \"OracleType.DateTime\"; } }\n", Read(ide, "MsClient.cs"));
+				+ " c.Parameters.Add(new OracleParameter(OracleDbType.Date)); string s = \"OracleType.DateTime\"; } }\n", Read(ide, "MsClient.cs"));
+			Assert.Equal(Ansi.GetBytes("using Devart.Data.Oracle;\n// Café\n"), File.ReadAllBytes(Path.Combine(ide.Project("Legacy").Folder, "Ansi.cs")));
 			Assert.Equal("using Devart.Data.Oracle;\n\nclass B { void M() { var p = new Devart.Data.Oracle.OracleParameter(\"p\", OracleDbType.VarChar);"
 				+ " OracleCursor r = null; } }\n", Read(ide, Path.Combine("Data", "Odp.cs")));
 			Assert.Contains("Imports Devart.Data.Oracle\n", Read(ide, "Managed.vb"));

@@ -103,8 +103,8 @@ namespace Devart.Common
 		public static byte[] GenerateRandomBytes(int length)
 		{
 			var result = new byte[length];
-			var rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
-			rng.GetBytes(result);
+			using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
+				rng.GetBytes(result);
 			return result;
 		}
 

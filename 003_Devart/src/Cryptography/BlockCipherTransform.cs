@@ -50,12 +50,14 @@ namespace Devart.Cryptography
 		}
 		/// <summary>
 		/// Output length equals input length, so final input must still be whole blocks;
-		/// ValidateBlocks rejects other lengths in the modes shown.
+		/// ValidateBlocks rejects other lengths in the modes shown. No input left (a stream that
+		/// ends on a block boundary) gives an empty result.
 		/// </summary>
 		public virtual byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int length)
 		{
 			byte[] result = new byte[length];
-			TransformBlock(inputBuffer, inputOffset, length, result, 0);
+			if (length > 0)
+				TransformBlock(inputBuffer, inputOffset, length, result, 0);
 			return result;
 		}
 

@@ -244,13 +244,19 @@ namespace Devart.Common.Addin
         AddToolboxItems(dte, info.Copyright, info.Keywords);
         firstLoadKey = key;
       }
+      else
+        key.Close();
       CheckDownloadDialog(uiService);
     }
 
     internal void MarkFirstLoadDone()
     {
       if (firstLoadKey != null)
+      {
         firstLoadKey.SetValue(FirstLoadValueName + dte.Version, "0");
+        firstLoadKey.Close();
+        firstLoadKey = null;
+      }
     }
 
     private void AddToolboxItems(EnvDTE._DTE application, string category, string[] typeNames)

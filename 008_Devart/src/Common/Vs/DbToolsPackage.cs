@@ -207,21 +207,21 @@ namespace Devart.Common.Vs
       string innoSetupValueName = "Inno Setup: Deselected Components";
       try
       {
-        RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0}", regKey));
-        if (key != null)
-        {
-          string deselectedComponents = key.GetValue(innoSetupValueName) as string;
-          if (!string.IsNullOrEmpty(deselectedComponents))
+        using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{0}", regKey)))
+          if (key != null)
           {
-            string[] components = deselectedComponents.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string component in components)
-              if (component.Equals(HelpFilesComponent, StringComparison.CurrentCultureIgnoreCase))
-              {
-                res = false;
-                break;
-              }
+            string deselectedComponents = key.GetValue(innoSetupValueName) as string;
+            if (!string.IsNullOrEmpty(deselectedComponents))
+            {
+              string[] components = deselectedComponents.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+              foreach (string component in components)
+                if (component.Equals(HelpFilesComponent, StringComparison.CurrentCultureIgnoreCase))
+                {
+                  res = false;
+                  break;
+                }
+            }
           }
-        }
       }
       catch {}
       return res;

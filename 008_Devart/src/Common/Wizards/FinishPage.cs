@@ -20,11 +20,13 @@ namespace Devart.Common.Wizards
   	/// Required designer variable.
   	/// </summary>
   	private System.ComponentModel.IContainer components;
+    private string commentFormat;
 
     public FinishPage(Devart.Common.Design.WizardBase.Wizard aWizard)
       : base(aWizard)
     {
       InitializeComponent();
+      commentFormat = lbComment2.Text;
       pbImage.Image = ((System.Drawing.Image)(resources.GetObject("MigrationWizardTitle")));
     }
 
@@ -137,9 +139,9 @@ namespace Devart.Common.Wizards
       // Cancel is disabled on this last page, so the wizard can only be closed through Finish.
       Wizard.ButtonCancel.Enabled = false;
       
-      // The label holds {0} and {1} placeholders from InitializeComponent; the converted-file
-      // count fills {0} and the error count fills {1}.
-      lbComment2.Text = string.Format(lbComment2.Text, wizard.ConvertedFilesCount.ToString(), wizard.ErrorsCount.ToString());
+      // The label's text from InitializeComponent holds {0} and {1} placeholders; the
+      // converted-file count fills {0} and the error count fills {1}, on every activation.
+      lbComment2.Text = string.Format(commentFormat, wizard.ConvertedFilesCount.ToString(), wizard.ErrorsCount.ToString());
       // Setting Checked raises OnCheckedChanged, which writes the same value back to the wizard.
       cbViewReport.Checked = wizard.ViewReport;
 

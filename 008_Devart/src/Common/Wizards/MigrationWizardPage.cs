@@ -6,6 +6,7 @@ namespace Devart.Common.Wizards
 	using System.Data.Odbc;
 	using System.Data.OleDb;
 	using System.Data.SqlClient;
+	using System.Globalization;
 	using System.IO;
 	using System.Text.RegularExpressions;
 
@@ -105,9 +106,9 @@ namespace Devart.Common.Wizards
 		private string ReadFile(string fileName, out Encoding encoding)
 		{
 			// The encoding is detected from a byte order mark, so CurrentEncoding is read only
-			// after the loop has consumed the stream. The same encoding is used to write the file
-			// back.
-			StreamReader sr = new StreamReader(File.OpenRead(fileName), true);
+			// after the loop has consumed the stream; a file without one is read in the ANSI code
+			// page. The same encoding is used to write the file back.
+			StreamReader sr = new StreamReader(File.OpenRead(fileName), Encoding.GetEncoding(CultureInfo.CurrentCulture.TextInfo.ANSICodePage), true);
 			sr.BaseStream.Seek(0, SeekOrigin.Begin);
 			StringBuilder builder = new StringBuilder(StreamBufSize);
 			int iRead;
@@ -132,23 +133,24 @@ namespace Devart.Common.Wizards
 		#region Data Schema
 		/// <summary>
 		/// The string alternative comes first, so a double-quoted run on one line is matched whole
-		/// and returned unchanged. Names must sit between two non-word characters, and OnMatch
-		/// copies both back as prefix and suffix.
+		/// and returned unchanged. Names must sit between two non-word characters; OnMatch copies
+		/// the leading one back as prefix, and the trailing one is only looked at, so it can lead
+		/// the next name.
 		/// </summary>
 		private const string odbcNET1xPattern = @"(?<string>""[^\n""]*"")|" +
 			@"(\s(?<using>Microsoft.Data.Odbc)[\s;])|" +
 			@"(\W((?<namespace>(Microsoft.Data.Odbc)|(System.Data.Odbc))\s*\.\s*){0,1}" +
-			@"(?<typename>Odbc[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}\W)";
+			@"(?<typename>Odbc[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}(?=\W))";
 
 		private const string oleDbNET1xPattern = @"(?<string>""[^\n""]*"")|" +
 			@"(\s(?<using>System.Data.OleDb)[\s;])|" +
 			@"(\W((?<namespace>System.Data.OleDb)\s*\.\s*){0,1}" +
-			@"(?<typename>OleDb[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}\W)";
+			@"(?<typename>OleDb[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}(?=\W))";
 
 		private const string oracleClientNET1xPattern = @"(?<string>""[^\n""]*"")|" +
 			@"(\s(?<using>System.Data.OracleClient)[\s;])|" +
 			@"(\W((?<namespace>System.Data.OracleClient)\s*\.\s*){0,1}" +
-			@"(?<typename>Oracle[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z]\w+)\]?){0,1}\W)";
+			@"(?<typename>Oracle[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z]\w+)\]?){0,1}(?=\W))";
 
 		/// <summary>
 		/// The Oracle patterns require a using or Imports keyword before the namespace and also
@@ -157,21 +159,21 @@ namespace Devart.Common.Wizards
 		private const string OracleDataAccessNETPattern = @"(?<string>""[^\n""]*"")|" +
 			@"((using|[Ii]mports)\s+(?<using>(Oracle.DataAccess.Client)|(Oracle.DataAccess.Types))[\s;])|" +
 			@"(\W((?<namespace>Oracle.DataAccess.Client)\s*\.\s*){0,1}" +
-			@"(?<typename>Oracle[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z]\w+)\]?){0,1}\W)";
+			@"(?<typename>Oracle[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z]\w+)\]?){0,1}(?=\W))";
   	const string OracleManagedDataAccessNETPattern = @"(?<string>""[^\n""]*"")|" +
 			@"((using|[Ii]mports)\s+(?<using>(Oracle.ManagedDataAccess.Client)|(Oracle.ManagedDataAccess.Types))[\s;])|" +
 			@"(\W((?<namespace>Oracle.ManagedDataAccess.Client)\s*\.\s*){0,1}" +
-			@"(?<typename>Oracle[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z]\w+)\]?){0,1}\W)";
+			@"(?<typename>Oracle[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z]\w+)\]?){0,1}(?=\W))";
 
   	private const string sqlClientNET1xPattern = @"(?<string>""[^\n""]*"")|" +
 			@"(\s(?<using>System.Data.SqlClient)[\s;])|" +
 			@"(\W((?<namespace>System.Data.SqlClient)\s*\.\s*){0,1}" +
-			@"(?<typename>Sql[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}\W)";
+			@"(?<typename>Sql[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}(?=\W))";
 
 		private const string DB2NET1xPattern = @"(?<string>""[^\n""]*"")|" +
 			@"(\s(?<using>IBM.Data.DB2)[\s;])|" +
 			@"(\W((?<namespace>IBM.Data.DB2)\s*\.\s*){0,1}" +
-			@"(?<typename>DB2[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}\W)";
+			@"(?<typename>DB2[a-zA-Z]+)(\s*\.\s*\[?(?<member>[A-Z][a-zA-Z0-9]+)\]?){0,1}(?=\W))";
 
 		#endregion
 
@@ -225,7 +227,7 @@ namespace Devart.Common.Wizards
 					iStart = (int)mcCapture.Index - (int)m.Index + (int)mcCapture.Length;
 				}
 
-				// Adds any closing bracket and the trailing non-word character.
+				// Adds any closing bracket.
 				str.Append(m.Value.Substring(iStart, (int)m.Length - iStart)); // append suffix
 			}
 			else if (m.Groups["typename"].Success)

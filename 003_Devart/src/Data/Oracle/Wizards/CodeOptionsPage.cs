@@ -96,6 +96,7 @@ namespace Devart.Data.Oracle.Wizards
 					m_oracleWizard.NameSpace = ((OracleWizard)Wizard).Project.DefaultNamespace;
 				edNamespace.Text = m_oracleWizard.NameSpace;
 				chkUnderscores.Checked = m_oracleWizard.RemoveUnderscores;
+				chkUseNullable.Checked = m_oracleWizard.UseNullableTypes;
 
 				if (m_oracleWizard.CaseDefinition == NameCase.Lowercase)
 					rbLower.Checked = true;
@@ -206,15 +207,18 @@ namespace Devart.Data.Oracle.Wizards
 			{
 				case DotNetLanguage.CSharp:
 				case DotNetLanguage.VBNet:
-				case DotNetLanguage.Pascal:
 					pLanguage.Visible = false;
+					break;
+				case DotNetLanguage.Pascal:
+					// Without the Pascal item (no Pascal provider) the generator does not emit it.
+					pLanguage.Visible = cbLanguage.Items.Count < 3;
 					break;
 				default:
 						pLanguage.Visible = true;
 						break;
 			}
 
-			cbLanguage.SelectedIndex = language == DotNetLanguage.Pascal ? 2 : (language == DotNetLanguage.VBNet ? 1 : 0);
+			cbLanguage.SelectedIndex = language == DotNetLanguage.Pascal && cbLanguage.Items.Count > 2 ? 2 : (language == DotNetLanguage.VBNet ? 1 : 0);
 		}
 
 		#endregion

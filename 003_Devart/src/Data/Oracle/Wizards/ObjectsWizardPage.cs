@@ -161,29 +161,33 @@ namespace Devart.Data.Oracle.Wizards
         {
           ((GeneratorOptions)Wizard).UserId = conn.UserId;
           ((GeneratorOptions)Wizard).Server = conn.Server;
-          OracleCommand command = new OracleCommand(sqlString, conn);
-          // Only the per-user query has an :OWNER placeholder; the All query is passed a null
-          // owner and gets no parameter.
-          if (ownerName != null)
-            command.Parameters.Add(new OracleParameter("OWNER", ownerName));
-          OracleDataReader reader = command.ExecuteReader();
-          selObj.Clear();
-          ObjectTypeInfo objectRef = null;
-          while (reader.Read())
+          using (OracleCommand command = new OracleCommand(sqlString, conn))
           {
-            String owner = OracleUtils.QuoteIfNeed(reader.GetString(0));
-            String typeName = OracleUtils.QuoteIfNeed(reader.GetString(1));
-            String name;
-            // An empty owner gives a bare type name; otherwise the key is OWNER.TYPE, quoted where
-            // needed.
-            if (owner == null || owner == "")
-              name = typeName;
-            else
-              name = owner + "." + typeName;
-            objectRef = new ObjectTypeInfo();
-            objectRef.Owner = owner;
-            objectRef.TypeName = typeName;
-            selObj.Add(name, objectRef);
+            // Only the per-user query has an :OWNER placeholder; the All query is passed a null
+            // owner and gets no parameter.
+            if (ownerName != null)
+              command.Parameters.Add(new OracleParameter("OWNER", ownerName));
+            using (OracleDataReader reader = command.ExecuteReader())
+            {
+              selObj.Clear();
+              ObjectTypeInfo objectRef = null;
+              while (reader.Read())
+              {
+                String owner = OracleUtils.QuoteIfNeed(reader.GetString(0));
+                String typeName = OracleUtils.QuoteIfNeed(reader.GetString(1));
+                String name;
+                // An empty owner gives a bare type name; otherwise the key is OWNER.TYPE, quoted where
+                // needed.
+                if (owner == null || owner == "")
+                  name = typeName;
+                else
+                  name = owner + "." + typeName;
+                objectRef = new ObjectTypeInfo();
+                objectRef.Owner = owner;
+                objectRef.TypeName = typeName;
+                selObj.Add(name, objectRef);
+              }
+            }
           }
         }
 
@@ -515,30 +519,32 @@ ORDER BY 1,2";
       if (objRef.AllColumns == null)
         objRef.AllColumns = new ArrayList();
       TreeViewNative.CheckState state = Node.Checked ? TreeViewNative.CheckState.Checked : TreeViewNative.CheckState.Unchecked;
-      OracleCommand Command = new OracleCommand(@"SELECT DISTINCT a.ATTR_NAME attr FROM SYS.ALL_TYPE_ATTRS a
+      using (OracleCommand Command = new OracleCommand(@"SELECT DISTINCT a.ATTR_NAME attr FROM SYS.ALL_TYPE_ATTRS a
           WHERE a.TYPE_NAME = :TYPE_name AND a.OWNER = :OWNER
-ORDER BY 1", conn);
-      // Parameters are derived from the command text, so index 0 is :TYPE_name and index 1 is
-      // :OWNER, in the order they appear in the SQL.
-      OracleCommandBuilder.DeriveParameters(Command);
-      // Names are stored quoted for display and must be unquoted to match the dictionary views.
-      Command.Parameters[0].Value = OracleUtils.UnQuote(objRef.TypeName);
-      Command.Parameters[1].Value = OracleUtils.UnQuote(objRef.Owner);
-      OracleDataReader reader = Command.ExecuteReader();
-      while (reader.Read())
+ORDER BY 1", conn))
       {
-        // Quoted the same way as type names, so later comparisons with saved column lists use the
-        // same form.
-        string ColumnName = OracleUtils.QuoteIfNeed((string)reader.GetValue(0));
-        objRef.AllColumns.Add(ColumnName);
-        TreeNode newchildNode = new TreeNode(ColumnName, 1, 1);
-        newchildNode.Tag = objRef;
-        newchildNode.Checked = Node.Checked;
-        Node.Nodes.Add(newchildNode);
-        TreeViewNative.SetNodeCheckState(newchildNode, state);
-        // Clears the expand button on each attribute node, since attributes have no children of
-        // their own.
-        TreeViewNative.SetNodeChecked(newchildNode, false);
+        // Parameters are derived from the command text, so index 0 is :TYPE_name and index 1 is
+        // :OWNER, in the order they appear in the SQL.
+        OracleCommandBuilder.DeriveParameters(Command);
+        // Names are stored quoted for display and must be unquoted to match the dictionary views.
+        Command.Parameters[0].Value = OracleUtils.UnQuote(objRef.TypeName);
+        Command.Parameters[1].Value = OracleUtils.UnQuote(objRef.Owner);
+        using (OracleDataReader reader = Command.ExecuteReader())
+          while (reader.Read())
+          {
+            // Quoted the same way as type names, so later comparisons with saved column lists use the
+            // same form.
+            string ColumnName = OracleUtils.QuoteIfNeed((string)reader.GetValue(0));
+            objRef.AllColumns.Add(ColumnName);
+            TreeNode newchildNode = new TreeNode(ColumnName, 1, 1);
+            newchildNode.Tag = objRef;
+            newchildNode.Checked = Node.Checked;
+            Node.Nodes.Add(newchildNode);
+            TreeViewNative.SetNodeCheckState(newchildNode, state);
+            // Clears the expand button on each attribute node, since attributes have no children of
+            // their own.
+            TreeViewNative.SetNodeChecked(newchildNode, false);
+          }
       }
       // A type without attributes loses its expand button so it does not look expandable.
       if (Node.Nodes.Count == 0)

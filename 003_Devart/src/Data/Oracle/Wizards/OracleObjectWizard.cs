@@ -169,10 +169,10 @@ namespace Devart.Data.Oracle.Wizards
                             case DotNetLanguage.Pascal:
                                 fCaseSensitive = false;
                                 Type pascalCodeDomProvider = this.generatorOptions.PascalCodeDomProviderType;
-                                // When no provider type is configured, the Oxygene CodeModel
-                                // assembly is loaded before an instance is created.
+                                // When no provider type is configured, the provider is taken
+                                // from the Oxygene CodeModel assembly.
                                 if (pascalCodeDomProvider == typeof(object)) {
-                                    Assembly.Load("RemObjects.Oxygene.CodeModel");
+                                    pascalCodeDomProvider = Array.Find(Assembly.Load("RemObjects.Oxygene.CodeModel").GetExportedTypes(), type => type.IsSubclassOf(typeof(CodeDomProvider)));
                                 }
                                 codeProvider = (CodeDomProvider)Activator.CreateInstance(pascalCodeDomProvider);
                                 if (NamespaceName == projRootNamespace)
@@ -214,7 +214,7 @@ namespace Devart.Data.Oracle.Wizards
                                 case DotNetLanguage.Pascal:
                                     Type pascalCodeDomProvider = this.generatorOptions.PascalCodeDomProviderType;
                                     if (pascalCodeDomProvider == typeof(object)) {
-                                        Assembly.Load("RemObjects.Oxygene.CodeModel");
+                                        pascalCodeDomProvider = Array.Find(Assembly.Load("RemObjects.Oxygene.CodeModel").GetExportedTypes(), type => type.IsSubclassOf(typeof(CodeDomProvider)));
                                     }
                                     codeProvider = (CodeDomProvider)Activator.CreateInstance(pascalCodeDomProvider);
                                     if (IsVsWebSite(project))
@@ -249,10 +249,12 @@ namespace Devart.Data.Oracle.Wizards
                                         fileExists = false;
                                         break;
                                     case DialogResult.No:
-                                        NameInputDialog namingDlg = new NameInputDialog("OracleObject", project.Name);
-                                        namingDlg.ClassName = namingDlg.DefaultName = className;
-                                        if (namingDlg.ShowDialog() == DialogResult.OK)
-                                            className = namingDlg.ClassName;
+                                        using (NameInputDialog namingDlg = new NameInputDialog("OracleObject", project.Name))
+                                        {
+                                            namingDlg.ClassName = namingDlg.DefaultName = className;
+                                            if (namingDlg.ShowDialog() == DialogResult.OK)
+                                                className = namingDlg.ClassName;
+                                        }
                                         break;
                                     case DialogResult.Cancel:
                                         generate = false;
@@ -384,10 +386,10 @@ namespace Devart.Data.Oracle.Wizards
 
             cr.BaseTypes.Add(typeof(ICustomOracleObject));
             cr.Members.Add(CreateDefaultConstructor());
-            cr.Members.Add(CreateConstructor(overType, spi));
+            cr.Members.Add(CreateConstructor(overType, spi, className));
             CreateFieldsAndProperties(cr.Members, overType, spi, className);
-            cr.Members.Add(CreateFromOracleObjectMethod(overType, spi));
-            cr.Members.Add(CreateToOracleObjectMethod(overType, spi));
+            cr.Members.Add(CreateFromOracleObjectMethod(overType, spi, className));
+            cr.Members.Add(CreateToOracleObjectMethod(overType, spi, className));
             string fieldName;
             // VB and Oxygene ignore case, so the field needs an "m" prefix to stay distinct from
             // the IsNull property.
@@ -446,6 +448,30 @@ namespace Devart.Data.Oracle.Wizards
             return cr;
         }
 
+        /// <summary>
+        /// The name CreateClass gives the field of the attribute at index: the same fallback for a
+        /// name that produces nothing, the same suffix for the class name, and the same numbering
+        /// over every attribute before it, used or not.
+        /// </summary>
+        private string GetFieldName(OracleType overType, int index, string className)
+        {
+            ArrayList fieldNames = new ArrayList();
+            string fieldName = null;
+            for (int i = 0; i <= index; i++)
+            {
+                string name = overType.Attributes[i].Name;
+                fieldName = GetCase(name, !fCaseSensitive);
+                if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
+                    fieldName = "m" + fieldName;
+                if (GetCase(name, true) == string.Empty || fieldName == string.Empty)
+                    fieldName = "field";
+                else if (fieldName == className)
+                    fieldName += "Field";
+                fieldName = GetClassName(fieldNames, fieldName);
+            }
+            return fieldName;
+        }
+
         private CodeMemberField CreateField(string fieldName, OracleAttribute attribute)
         {
             // Create a new field member
@@ -485,7 +511,7 @@ namespace Devart.Data.Oracle.Wizards
             return new CodeTypeReference(GetTypeForValue(oracleDbType, useNullable, isArray));
         }
 
-        private CodeMemberMethod CreateFromOracleObjectMethod(OracleType overType, ObjectTypeInfo spi)
+        private CodeMemberMethod CreateFromOracleObjectMethod(OracleType overType, ObjectTypeInfo spi, string className)
         {
             CodeMemberMethod cr = new CodeMemberMethod();
             cr.ImplementationTypes.Add(new CodeTypeReference("ICustomOracleObject"));
@@ -518,21 +544,9 @@ namespace Devart.Data.Oracle.Wizards
                 OracleAttribute attribute = overType.Attributes[i];
                 if (IsUsed(spi, attribute))
                 {
-                    string name = GetCase(attribute.Name, true);
-                    // This naming must stay in step with CreateClass, or the generated statements
-                    // will refer to fields that do not exist. Only the empty-name fallback
-                    // differs: here it yields "Field1".
-                    fieldName = GetCase(attribute.Name, !fCaseSensitive);
-                    if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
-                        fieldName = "m" + fieldName;
-
-                    int j = 0;
-                    if (name == string.Empty || fieldName == string.Empty)
-                    {
-                        j++;
-                        name = "Property" + j;
-                        fieldName = "Field" + j;
-                    }
+                    // The field is named as CreateClass names it, or the generated statements
+                    // will refer to fields that do not exist.
+                    fieldName = GetFieldName(overType, i, className);
                     var types = GetTypeForValue(attribute.DbType, UseNullableTypes, false);
 
                     cr.Statements.Add(new CodeAssignStatement(
@@ -641,7 +655,7 @@ namespace Devart.Data.Oracle.Wizards
             return cr;
         }
 
-        private CodeMemberMethod CreateToOracleObjectMethod(OracleType overType, ObjectTypeInfo spi)
+        private CodeMemberMethod CreateToOracleObjectMethod(OracleType overType, ObjectTypeInfo spi, string className)
         {
             CodeMemberMethod cr = new CodeMemberMethod();
             cr.ImplementationTypes.Add(new CodeTypeReference("ICustomOracleObject"));
@@ -678,18 +692,7 @@ namespace Devart.Data.Oracle.Wizards
                 OracleAttribute attribute = overType.Attributes[i];
                 if (IsUsed(spi, attribute))
                 {
-                    string name = GetCase(attribute.Name, true);
-                    fieldName = GetCase(attribute.Name, !fCaseSensitive);
-                    if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
-                        fieldName = "m" + fieldName;
-
-                    int j = 0;
-                    if (name == string.Empty || fieldName == string.Empty)
-                    {
-                        j++;
-                        name = "Property" + j;
-                        fieldName = "Field" + j;
-                    }
+                    fieldName = GetFieldName(overType, i, className);
 
                     Type type = GetTypeForValue(attribute.DbType, UseNullableTypes, false);
 
@@ -764,7 +767,7 @@ namespace Devart.Data.Oracle.Wizards
             cc.Attributes = MemberAttributes.Public;
             return cc;
         }
-        private CodeConstructor CreateConstructor(OracleType overType, ObjectTypeInfo spi)
+        private CodeConstructor CreateConstructor(OracleType overType, ObjectTypeInfo spi, string className)
         {
             CodeConstructor cc = new CodeConstructor();
             cc.Attributes = MemberAttributes.Public;
@@ -794,18 +797,7 @@ namespace Devart.Data.Oracle.Wizards
                 OracleAttribute attribute = overType.Attributes[i];
                 if (IsUsed(spi, attribute))
                 {
-                    string name = GetCase(attribute.Name, true);
-                    fieldName = GetCase(attribute.Name, !fCaseSensitive);
-                    if (!fCaseSensitive || this.nameCase != NameCase.Capitalized)
-                        fieldName = "m" + fieldName;
-
-                    int j = 0;
-                    if (name == string.Empty || fieldName == string.Empty)
-                    {
-                        j++;
-                        name = "Property" + j;
-                        fieldName = "Field" + j;
-                    }
+                    fieldName = GetFieldName(overType, i, className);
                     var types = GetTypeForValue(attribute.DbType, UseNullableTypes, false);
 
                     cc.Statements.Add(new CodeAssignStatement(
@@ -940,9 +932,9 @@ namespace Devart.Data.Oracle.Wizards
                 {
                     methodName += "Method";
                 }
-                // Member names are compared case-insensitively only for VB.NET. A duplicate gets a
-                // numeric suffix, so two overloads of CALC become Calc and Calc1.
-                methodName = GetClassName(addedNames, methodName, Language == DotNetLanguage.VBNet);
+                // Member names are compared case-insensitively in VB.NET and Oxygene. A duplicate
+                // gets a numeric suffix, so two overloads of CALC become Calc and Calc1.
+                methodName = GetClassName(addedNames, methodName, !fCaseSensitive);
                 members.Add(CreateMethod(methodName, procName, cmd, overType));
             }
         }
@@ -1043,9 +1035,11 @@ namespace Devart.Data.Oracle.Wizards
             }
             while (repeat);
 
-            // Count > 1 means there is something besides the implicit SELF parameter. Only then is
-            // a parameter collection built and passed to ExecuteMethod as a fifth argument.
-            if (cmd.Parameters.Count > 1)
+            // Only when there is something besides the implicit SELF parameter (a member of the
+            // signature or a return value; a static member has no SELF) is a parameter collection
+            // built and passed to ExecuteMethod as a fifth argument.
+            bool hasParameters = method.Parameters.Count > 1 || returnValue != null;
+            if (hasParameters)
             {
                 method.Statements.Add(new CodeVariableDeclarationStatement("OracleParameterCollection", parametersName,
                     new CodeObjectCreateExpression(typeof(OracleParameterCollection))));
@@ -1157,12 +1151,12 @@ namespace Devart.Data.Oracle.Wizards
 
             // ExecuteMethod takes this, connection, the type name and the member name, plus the
             // parameter collection when one was built.
-            CodeExpression[] exprArgs = new CodeExpression[cmd.Parameters.Count > 1 ? 5 : 4];
+            CodeExpression[] exprArgs = new CodeExpression[hasParameters ? 5 : 4];
             exprArgs[0] = new CodeThisReferenceExpression();
             exprArgs[1] = new CodeVariableReferenceExpression("connection");
             exprArgs[2] = new CodePrimitiveExpression(overType.Name);
             exprArgs[3] = new CodePrimitiveExpression(name);
-            if (cmd.Parameters.Count > 1)
+            if (hasParameters)
             {
                 exprArgs[4] = new CodeVariableReferenceExpression(parametersName);
             }
@@ -1196,9 +1190,8 @@ namespace Devart.Data.Oracle.Wizards
             }
             if (returnValue != null)
             {
-                // This block reads parametersName, and that local is declared only when Count > 1.
-                // A function always has a return parameter besides SELF, so the declaration is
-                // present whenever this runs.
+                // This block reads parametersName, and that local is declared whenever there is a
+                // return value.
                 CodeExpression condParamValue = new CodePropertyReferenceExpression(
                     new CodeIndexerExpression(new CodeVariableReferenceExpression(parametersName),
                     new CodePrimitiveExpression("Result")),

@@ -230,21 +230,25 @@ namespace Devart.Data.Oracle.Wizards
 					((OracleWizard)Wizard).OraUser = m_openConnection.UserId;
 					((OracleWizard)Wizard).OraServer = m_openConnection.Server;
 
-					OracleCommand cmd = new OracleCommand(sqltext, m_openConnection);
-					// Only the per-user query binds :owner. The all-users query passes null and
-					// gets no parameter.
-					if (owner != null)
-						cmd.Parameters.Add(new OracleParameter("owner", owner));
-					OracleDataReader rdr = cmd.ExecuteReader();
-					nameList.Clear();
-					while(rdr.Read())
+					using (OracleCommand cmd = new OracleCommand(sqltext, m_openConnection))
 					{
-						PackageItem name;
-						// Column 1 is owner and column 0 is object_name, following the SELECT
-						// order.
-						name.Owner = OracleUtils.QuoteIfNeed(rdr.GetString(1));
-						name.ObjectName = OracleUtils.QuoteIfNeed(rdr.GetString(0));
-						nameList.Add(name);
+						// Only the per-user query binds :owner. The all-users query passes null and
+						// gets no parameter.
+						if (owner != null)
+							cmd.Parameters.Add(new OracleParameter("owner", owner));
+						using (OracleDataReader rdr = cmd.ExecuteReader())
+						{
+							nameList.Clear();
+							while(rdr.Read())
+							{
+								PackageItem name;
+								// Column 1 is owner and column 0 is object_name, following the SELECT
+								// order.
+								name.Owner = OracleUtils.QuoteIfNeed(rdr.GetString(1));
+								name.ObjectName = OracleUtils.QuoteIfNeed(rdr.GetString(0));
+								nameList.Add(name);
+							}
+						}
 					}
 				}
 				for(int i = 0; i < nameList.Count; i++)
