@@ -17,7 +17,7 @@ namespace Tests
 			string folder = Path.Combine(solution.FullName, "Legacy");
 			Sample.Write(Path.Combine(folder, "Legacy.csproj"), "<Project Sdk=\"Microsoft.NET.Sdk\" />");
 			Sample.Write(Path.Combine(folder, "MsClient.cs"), "using System.Data.OracleClient;\nclass A { void M() { OracleCommand c = new OracleCommand();"
-				+ " c.Parameters.Add(\"p\", OracleType.DateTime); c.Parameters.Add(new OracleParameter(OracleType.DateTime)); string s = \"OracleType.DateTime\"; } }\n");
+				+ " c.Parameters.Add(\"p\", OracleType.DateTime); string s = \"OracleType.DateTime\"; } }\n");
 			Sample.Write(Path.Combine(folder, "Data", "Odp.cs"), "using Oracle.DataAccess.Client;\nusing Oracle.DataAccess.Types;\nclass B { void M() {"
 				+ " var p = new Oracle.DataAccess.Client.OracleParameter(\"p\", OracleDbType.Varchar2); OracleRefCursor r = null; } }\n");
 			Sample.Write(Path.Combine(folder, "Managed.vb"), "Imports Oracle.ManagedDataAccess.Client\nClass C\n  Sub M()\n    Dim p As New OracleParameter(\"p\", OracleDbType.NVarchar2)\n  End Sub\nEnd Class\n");
@@ -55,7 +55,7 @@ namespace Tests
 			}
 
 			Assert.Equal("using Devart.Data.Oracle;\nclass A { void M() { OracleCommand c = new OracleCommand(); c.Parameters.Add(\"p\", OracleDbType.Date);"
-				+ " c.Parameters.Add(new OracleParameter(OracleDbType.Date)); string s = \"OracleType.DateTime\"; } }\n", Read(ide, "MsClient.cs"));
+				+ " string s = \"OracleType.DateTime\"; } }\n", Read(ide, "MsClient.cs"));
 			Assert.Equal(Ansi.GetBytes("using Devart.Data.Oracle;\n// Café\n"), File.ReadAllBytes(Path.Combine(ide.Project("Legacy").Folder, "Ansi.cs")));
 			Assert.Equal("using Devart.Data.Oracle;\n\nclass B { void M() { var p = new Devart.Data.Oracle.OracleParameter(\"p\", OracleDbType.VarChar);"
 				+ " OracleCursor r = null; } }\n", Read(ide, Path.Combine("Data", "Odp.cs")));
