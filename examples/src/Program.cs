@@ -4,32 +4,32 @@ using System.Collections.Generic;
 namespace Examples
 {
 	/// <summary>
-	/// One verb per job: Examples.exe VERB [ARGS...]
+	/// One verb per example: Examples.exe VERB [ARGS...]
 	/// </summary>
 	internal static class Program
 	{
 		private static readonly Dictionary<string, Action<string[]>> Verbs = new Dictionary<string, Action<string[]>>
 		{
-			{ "model", Part001.Model },
-			{ "solution", Part001.Solution },
-			{ "options", Part001.Options },
-			{ "rename", Part001.Rename },
-			{ "token", Part002.Token },
-			{ "span", Part002.Span },
-			{ "visualize", Part002.Visualize },
-			{ "bytes", Part003.Bytes },
-			{ "cipher", Part003.Cipher },
-			{ "objects-wizard", Part003.ObjectsWizard },
-			{ "package-wizard", Part003.PackageWizard },
-			{ "factory", Part004.Factory },
-			{ "package", Part008.Package },
-			{ "connection", Part008.Connection },
-			{ "schema", Part008.Schema },
-			{ "value-editor", Part008.ValueEditor },
-			{ "name-dialog", Part008.NameDialog },
-			{ "ctx", Part005.Ctx },
-			{ "reverse", Part006.Reverse },
-			{ "migrate", Part007.Migrate },
+			{ "model", EntityDeveloperVs.Model },
+			{ "solution", EntityDeveloperVs.Solution },
+			{ "options", EntityDeveloperVs.Options },
+			{ "rename", EntityDeveloperVs.Rename },
+			{ "token", LinqDebuggerVisualizer.Token },
+			{ "span", LinqDebuggerVisualizer.Span },
+			{ "visualize", LinqDebuggerVisualizer.Visualize },
+			{ "bytes", OracleWizards.Bytes },
+			{ "cipher", OracleWizards.Cipher },
+			{ "objects-wizard", OracleWizards.ObjectsWizard },
+			{ "package-wizard", OracleWizards.PackageWizard },
+			{ "factory", CommonEntity.Factory },
+			{ "package", OracleVs.Package },
+			{ "connection", OracleVs.Connection },
+			{ "schema", OracleVs.Schema },
+			{ "value-editor", OracleVs.ValueEditor },
+			{ "name-dialog", OracleVs.NameDialog },
+			{ "ctx", OracleEntity.Ctx },
+			{ "reverse", OracleEntityDesign.Reverse },
+			{ "migrate", OracleEntityMigrations.Migrate },
 		};
 
 		[STAThread]

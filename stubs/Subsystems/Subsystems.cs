@@ -1,7 +1,7 @@
 // Stand-ins for subsystems of the product that no part of this repository holds: the DataSet
 // wizard, the upgrade wizard, the LINQ upgrade wizard and the licence dialog. Each only says that
-// it was started and for which project; the licence dialog always refuses. Part 008 compiles this
-// file, since their signatures name its own types.
+// it was started and for which project; the licence dialog always refuses. Devart.Data.Oracle.Vs
+// compiles this file, since their signatures name its own types.
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 using Devart.Data.Design;

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part008PackageTests
+	public class OracleVsPackageTests
 	{
 		private class Session
 		{

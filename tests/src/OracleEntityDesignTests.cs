@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part006Tests
+	public class OracleEntityDesignTests
 	{
 		private static IDatabaseModelFactory Factory()
 		{

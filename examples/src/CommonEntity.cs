@@ -4,10 +4,10 @@ using Devart.Common.Entity;
 namespace Examples
 {
 	/// <summary>
-	/// 4.1: the library's caller subclasses the factory, creates objects through it and visits an
+	/// The library's caller subclasses the factory, creates objects through it and visits an
 	/// action.
 	/// </summary>
-	internal static class Part004
+	internal static class CommonEntity
 	{
 		private class ProviderFactory : EntityFactoryBase
 		{

@@ -4,10 +4,10 @@ using Devart.Data.Oracle.Entity;
 
 namespace Examples
 {
-	internal static class Part005
+	internal static class OracleEntity
 	{
 		/// <summary>
-		/// 5.1: ctx PROCEDURE ARG... prints the CTX_DDL call. An argument is written by its form:
+		/// ctx PROCEDURE ARG... prints the CTX_DDL call. An argument is written by its form:
 		/// NULL, true/false, a whole number, else a string.
 		/// </summary>
 		public static void Ctx(string[] args)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part007Tests
+	public class OracleEntityMigrationsTests
 	{
 		private static List<string> Generate(params MigrationOperation[] operations)
 		{

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part008SchemaTests
+	public class OracleVsSchemaTests
 	{
 		private static List<Dictionary<string, object>> Enumerate(string collection, params string[] restrictions)
 		{

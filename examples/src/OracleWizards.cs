@@ -13,10 +13,10 @@ using Ide;
 
 namespace Examples
 {
-	internal static class Part003
+	internal static class OracleWizards
 	{
 		/// <summary>
-		/// 3.1: bytes HEX [HEX] reads the first four bytes both ways, XORs the second into the first
+		/// bytes HEX [HEX] reads the first four bytes both ways, XORs the second into the first
 		/// and compares them.
 		/// </summary>
 		public static void Bytes(string[] args)
@@ -35,7 +35,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 3.2: cipher ecb|cbc|cfb|ofb encrypt|decrypt KEY IV DATA (hex; AES, whole 16-byte blocks).
+		/// cipher ecb|cbc|cfb|ofb encrypt|decrypt KEY IV DATA (hex; AES, whole 16-byte blocks).
 		/// </summary>
 		public static void Cipher(string[] args)
 		{
@@ -55,7 +55,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 3.3: objects-wizard SOLUTIONFOLDER [PROJECT] [USER] [--server SCRIPT] plays the IDE on the folder and the
+		/// objects-wizard SOLUTIONFOLDER [PROJECT] [USER] [--server SCRIPT] plays the IDE on the folder and the
 		/// sample server, and opens the objects wizard from the project's menu.
 		/// </summary>
 		public static void ObjectsWizard(string[] args)
@@ -68,7 +68,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 3.4: package-wizard SOLUTIONFOLDER [PROJECT] [USER] [--server SCRIPT] does the same for the package wizard.
+		/// package-wizard SOLUTIONFOLDER [PROJECT] [USER] [--server SCRIPT] does the same for the package wizard.
 		/// </summary>
 		public static void PackageWizard(string[] args)
 		{

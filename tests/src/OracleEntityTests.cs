@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part005Tests
+	public class OracleEntityTests
 	{
 		[Fact]
 		public void CallTextListsArgumentsInOrder()

@@ -16,7 +16,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Examples
 {
-	internal static class Part008
+	internal static class OracleVs
 	{
 		/// <summary>
 		/// The command ids of the package's menu, as its menu resource names them.
@@ -24,7 +24,7 @@ namespace Examples
 		private static readonly uint[] CommandIds = { 0x0100, 0x0200, 0x0300, 0x0400, 0x0500, 0x0600, 0x0700, 0x0800, 0x0900, 0x1000, 0x1100, 0x1200, 0x1300, 40976, 40992 };
 
 		/// <summary>
-		/// 8.1-8.4, 8.8, 8.9: package SOLUTIONFOLDER PROJECT [COMMANDID...] plays the IDE: it sites
+		/// package SOLUTIONFOLDER PROJECT [COMMANDID...] plays the IDE: it sites
 		/// the package, prints its commands and about-box details, raises the broadcast that follows
 		/// start-up and a build, invokes the given commands (hex like 0x0500, or decimal), then
 		/// prints what the IDE was asked to do.
@@ -34,7 +34,7 @@ namespace Examples
 			DteModel ide = new DteModel(args[0]);
 			ide.SelectedProject = ide.Project(args[1]);
 			ide.UIShell.ToolWindows.Add(new Guid("74628d84-f8f6-41ba-aef2-7aeea57b3267"));
-			ConnectionPage.LastConnectionString = "Data Source=" + Part003.CreateServer(new List<string>()) + ";User Id=HR";
+			ConnectionPage.LastConnectionString = "Data Source=" + OracleWizards.CreateServer(new List<string>()) + ";User Id=HR";
 
 			OracleDataProviderPackage package = new OracleDataProviderPackage();
 			package.SetSite(ide.Services);
@@ -75,7 +75,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 8.5: connection [CONNECTIONSTRING] plays the IDE's Add Connection dialog: it creates the
+		/// connection [CONNECTIONSTRING] plays the IDE's Add Connection dialog: it creates the
 		/// provider's connection properties and control through its factory, shows the control and
 		/// prints the connection string after OK.
 		/// </summary>
@@ -103,14 +103,14 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 8.5: schema COLLECTION [RESTRICTION...] [--server SCRIPT] [--user USER] plays the schema
+		/// schema COLLECTION [RESTRICTION...] [--server SCRIPT] [--user USER] plays the schema
 		/// browser on the sample server, or on one built from the script: it creates the provider's
 		/// objects through its factory and prints the collection's rows ("-" is a null restriction).
 		/// </summary>
 		public static void Schema(string[] arguments)
 		{
 			List<string> args = arguments.ToList();
-			string server = Part003.CreateServer(args);
+			string server = OracleWizards.CreateServer(args);
 			int user = args.IndexOf("--user");
 			string userId = user < 0 ? "HR" : args[user + 1];
 			if (user >= 0)
@@ -129,7 +129,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 8.6: value-editor TYPE VALUE... opens the value editor for an array-bound parameter of
+		/// value-editor TYPE VALUE... opens the value editor for an array-bound parameter of
 		/// the Oracle type with the given elements, then prints the elements it wrote back.
 		/// </summary>
 		public static void ValueEditor(string[] args)
@@ -146,7 +146,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 8.7: name-dialog NAME CONTEXT opens the object name dialog and prints the name chosen.
+		/// name-dialog NAME CONTEXT opens the object name dialog and prints the name chosen.
 		/// </summary>
 		public static void NameDialog(string[] args)
 		{

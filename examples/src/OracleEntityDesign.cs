@@ -10,10 +10,10 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace Examples
 {
-	internal static class Part006
+	internal static class OracleEntityDesign
 	{
 		/// <summary>
-		/// 6.1, the EF tools' part: reverse [--schema S]... [--table T]... [--user U] [--server SCRIPT]
+		/// The EF tools' part: reverse [--schema S]... [--table T]... [--user U] [--server SCRIPT]
 		/// configures the provider's design-time services, creates the database model factory through
 		/// them and prints the model of the sample server (or one built from the script) for the
 		/// selection.
@@ -21,7 +21,7 @@ namespace Examples
 		public static void Reverse(string[] arguments)
 		{
 			List<string> args = arguments.ToList();
-			string server = Part003.CreateServer(args);
+			string server = OracleWizards.CreateServer(args);
 			List<string> schemas = new List<string>(), tables = new List<string>();
 			string user = "HR";
 			for (int i = 0; i < args.Count; i += 2)

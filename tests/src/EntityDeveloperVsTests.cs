@@ -16,9 +16,9 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Part 001 builds paths with backslashes; the tests run with MONO_IOMAP=all, as .ci/run sets.
+	/// Devart.EntityDeveloper.Vs builds paths with backslashes; the tests run with MONO_IOMAP=all, as .ci/run sets.
 	/// </summary>
-	public class Part001Tests
+	public class EntityDeveloperVsTests
 	{
 		private static readonly string StubAssembly = typeof(EntityContextModel).Assembly.Location;
 

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part002Tests
+	public class LinqDebuggerVisualizerTests
 	{
 		[Theory]
 		[InlineData("select", SqlTokens.SelectKeyword)]

@@ -6,10 +6,10 @@ using Microsoft.VisualStudio.DebuggerVisualizers;
 
 namespace Examples
 {
-	internal static class Part002
+	internal static class LinqDebuggerVisualizer
 	{
 		/// <summary>
-		/// 2.1: token WORD... prints the code of each keyword or symbol, in any case.
+		/// token WORD... prints the code of each keyword or symbol, in any case.
 		/// </summary>
 		public static void Token(string[] args)
 		{
@@ -21,7 +21,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 2.2: span VALUE VALUESTART VALUEEND CONTENTEND START END [SPANSTART SPANEND] prints the
+		/// span VALUE VALUESTART VALUEEND CONTENTEND START END [SPANSTART SPANEND] prints the
 		/// token's start, end and length.
 		/// </summary>
 		public static void Span(string[] args)
@@ -36,7 +36,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 2.3: visualize QUERY shows the query text in the visualizer dialog; visualize --error
+		/// visualize QUERY shows the query text in the visualizer dialog; visualize --error
 		/// MESSAGE shows it for an exception object.
 		/// </summary>
 		public static void Visualize(string[] args)

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part003Tests
+	public class OracleWizardsTests
 	{
 		private static readonly byte[] Key = Enumerable.Range(0, 16).Select(i => (byte)i).ToArray();
 		private static readonly byte[] IV = Enumerable.Range(100, 16).Select(i => (byte)i).ToArray();

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part004Tests
+	public class CommonEntityTests
 	{
 		private class ProviderFactory : EntityFactoryBase
 		{

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	public class Part008WizardTests
+	public class OracleVsWizardTests
 	{
 		private static DteModel Legacy()
 		{

@@ -26,7 +26,7 @@ namespace Tests
 	/// The generator as EF6 runs it: a shop's code-based migrations, scripted by EF's migrator and by
 	/// its tools.
 	/// </summary>
-	public class Part007MigratorTests
+	public class OracleEntityMigratorTests
 	{
 		public class Order
 		{
@@ -140,7 +140,7 @@ namespace Tests
 			Assert.Contains("CREATE TABLE \"__MigrationHistory\" (\n  \"MigrationId\" NVARCHAR2(150) NOT NULL,\n  \"ContextKey\" NVARCHAR2(300) NOT NULL,\n  \"Model\" BLOB NOT NULL,\n"
 				+ "  \"ProductVersion\" NVARCHAR2(32) NOT NULL,\n  CONSTRAINT \"PK_dbo.__MigrationHistory\" PRIMARY KEY (\"MigrationId\", \"ContextKey\")\n)", script);
 			MatchCollection rows = Regex.Matches(script, "DECLARE\n  value2 BLOB;\nBEGIN\n  INSERT INTO \"__MigrationHistory\" \\(\"MigrationId\", \"ContextKey\", \"Model\", \"ProductVersion\"\\)\n"
-				+ "  VALUES \\('(\\w+)', 'Tests.Part007MigratorTests\\+ShopMigrations', EMPTY_BLOB\\(\\), '6.4.4'\\)\n  RETURNING \"Model\" INTO value2;\n"
+				+ "  VALUES \\('(\\w+)', 'Tests.OracleEntityMigratorTests\\+ShopMigrations', EMPTY_BLOB\\(\\), '6.4.4'\\)\n  RETURNING \"Model\" INTO value2;\n"
 				+ "((?:  DBMS_LOB.WRITEAPPEND\\(value2, \\d+, HEXTORAW\\('[0-9A-F]+'\\)\\);\n)+)END;");
 			Assert.Equal(new[] { "202602010000000_CreateShop", "202602020000000_RenameNotes" }, rows.Cast<Match>().Select(row => row.Groups[1].Value));
 			foreach (Match row in rows)

@@ -13,11 +13,11 @@ using Devart.Data.Oracle.Entity.Migrations;
 namespace Examples
 {
 	/// <summary>
-	/// 7.1 and 7.2, the EF6 host's part: migrate [--script] runs the blog migrations through EF6's
+	/// The EF6 host's part: migrate [--script] runs the blog migrations through EF6's
 	/// migrator and prints the script it makes; with --script, the script EF's tools make
 	/// (ToolingFacade.ScriptUpdate, what Update-Database -Script runs).
 	/// </summary>
-	internal static class Part007
+	internal static class OracleEntityMigrations
 	{
 		private const string ConnectionString = "Data Source=blogs.db;User Id=HR";
 

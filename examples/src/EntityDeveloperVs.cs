@@ -10,10 +10,10 @@ using Ide;
 
 namespace Examples
 {
-	internal static class Part001
+	internal static class EntityDeveloperVs
 	{
 		/// <summary>
-		/// 1.1, 1.2: model PROVIDERSFOLDER EFVERSION CONNECTIONPROVIDER [TARGETPROVIDER] plays the
+		/// model PROVIDERSFOLDER EFVERSION CONNECTIONPROVIDER [TARGETPROVIDER] plays the
 		/// designer ("-" for no connection provider) and prints the model's references, the provider
 		/// assembly name and its services class.
 		/// </summary>
@@ -40,7 +40,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 1.3, 1.4: solution SOLUTIONFOLDER PROJECT ASSEMBLY MODELFILE plays the IDE and the
+		/// solution SOLUTIONFOLDER PROJECT ASSEMBLY MODELFILE plays the IDE and the
 		/// designer: the output picker, then the project questions for the given names.
 		/// </summary>
 		public static void Solution(string[] args)
@@ -59,7 +59,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 1.5: options plays the IDE's options dialog: it creates the three pages and shows each
+		/// options plays the IDE's options dialog: it creates the three pages and shows each
 		/// page's control; OK leaves the page, which stays open when its control fails validation.
 		/// </summary>
 		public static void Options(string[] args)
@@ -84,7 +84,7 @@ namespace Examples
 		}
 
 		/// <summary>
-		/// 1.6: rename SOLUTIONFOLDER PROJECT FILE KIND:NAME:NEWNAME[:PARENT]... plays the designer
+		/// rename SOLUTIONFOLDER PROJECT FILE KIND:NAME:NEWNAME[:PARENT]... plays the designer
 		/// after a model change: it renames through the IDE's code model of the project's file.
 		/// </summary>
 		public static void Rename(string[] args)
