@@ -33,7 +33,7 @@ namespace Devart.Common.Entity.Design
 
     public static void SetMaxLength(this ColumnModel column, int value)
     {
-      column.MaxLength = new int?(value);
+      column.MaxLength = value;
     }
 
     /// <summary>
@@ -47,12 +47,12 @@ namespace Devart.Common.Entity.Design
 
     public static void SetPrecision(this ColumnModel column, int value)
     {
-      column.Precision = new int?(value);
+      column.Precision = value;
     }
 
     public static void SetScale(this ColumnModel column, int value)
     {
-      column.Scale = new int?(value);
+      column.Scale = value;
     }
 
     public static void SetOrdinal(this ColumnModel column, int value)
@@ -62,7 +62,7 @@ namespace Devart.Common.Entity.Design
 
     public static void SetPrimaryKeyOrdinal(this ColumnModel column, int value)
     {
-      column.PrimaryKeyOrdinal = new int?(value);
+      column.PrimaryKeyOrdinal = value;
     }
 
     public static int GetPrimaryKeyOrdinal(this ColumnModel column)

@@ -19,7 +19,7 @@ namespace Devart.Common.Entity.Design
 
     public DatabaseModelFactoryBase(ILoggerFactory loggerFactory)
     {
-      x.a(loggerFactory, "loggerFactory");
+      Check.NotNull(loggerFactory, "loggerFactory");
       // The logger category is fixed, so messages appear under the EF Core tools category whatever
       // the concrete factory is.
       this.Logger = loggerFactory.CreateLogger("Microsoft.EntityFrameworkCore.Tools");
@@ -27,8 +27,8 @@ namespace Devart.Common.Entity.Design
 
     DatabaseModel IDatabaseModelFactory.Create(string connectionString, TableSelectionSet tableSelectionSet)
     {
-      x.b(connectionString, "connectionString");
-      x.a(tableSelectionSet, "tableSelectionSet");
+      Check.NotEmpty(connectionString, "connectionString");
+      Check.NotNull(tableSelectionSet, "tableSelectionSet");
 
       return this.CreateModel(connectionString, tableSelectionSet);
     }
@@ -176,10 +176,10 @@ namespace Devart.Common.Entity.Design
       foreignKeyModel.PrincipalTable = principalTable;
       if (deleteAction != null)
       {
-        ReferentialAction? nullable = this.ParseReferentialAction(deleteAction);
+        ReferentialAction? onDelete = this.ParseReferentialAction(deleteAction);
         // An unrecognised action leaves OnDelete at its default instead of setting null.
-        if (nullable.HasValue)
-          foreignKeyModel.OnDelete = nullable;
+        if (onDelete.HasValue)
+          foreignKeyModel.OnDelete = onDelete;
       }
 
       table.ForeignKeys.Add(foreignKeyModel);
@@ -193,24 +193,24 @@ namespace Devart.Common.Entity.Design
       // Non-string values, such as numeric codes, give no action unless a derived class overrides
       // this.
       if (onDeleteString == null)
-        return new ReferentialAction?();
+        return null;
 
-        // Comparison ignores case, and the text must match exactly, including the single space.
-        switch (onDeleteString.ToUpperInvariant())
-        {
-          case "NO ACTION":
-            return new ReferentialAction?(ReferentialAction.NoAction);
-          case "RESTRICT":
-            return new ReferentialAction?(ReferentialAction.Restrict);
-          case "CASCADE":
-            return new ReferentialAction?(ReferentialAction.Cascade);
-          case "SET NULL":
-            return new ReferentialAction?(ReferentialAction.SetNull);
-          case "SET DEFAULT":
-            return new ReferentialAction?(ReferentialAction.SetDefault);
-          default:
-            return new ReferentialAction?();
-        }
+      // Comparison ignores case, and the text must match exactly, including the single space.
+      switch (onDeleteString.ToUpperInvariant())
+      {
+        case "NO ACTION":
+          return ReferentialAction.NoAction;
+        case "RESTRICT":
+          return ReferentialAction.Restrict;
+        case "CASCADE":
+          return ReferentialAction.Cascade;
+        case "SET NULL":
+          return ReferentialAction.SetNull;
+        case "SET DEFAULT":
+          return ReferentialAction.SetDefault;
+        default:
+          return null;
+      }
     }
 
     protected void AddForeignKeyColumn(

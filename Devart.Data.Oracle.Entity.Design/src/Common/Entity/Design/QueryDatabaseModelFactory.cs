@@ -16,7 +16,7 @@ namespace Devart.Common.Entity.Design
     {
     }
 
-    protected abstract cj CreateQueries();
+    protected abstract TableQueries CreateQueries();
 
     /// <summary>
     /// Columns, foreign keys and indexes are read in that order because foreign-key and index
@@ -26,22 +26,22 @@ namespace Devart.Common.Entity.Design
     {
       // Every selected table is registered with the query builder before any SQL is generated, so
       // the column, foreign-key and index queries can be built from the full table list.
-      cj tableNameConstructor = this.CreateQueries();
+      TableQueries queries = this.CreateQueries();
       foreach (var table in model.Tables)
-        tableNameConstructor.a(table.GetSchemaName(), table.Name);
+        queries.AddTable(table.GetSchemaName(), table.Name);
 
-      this.ReadColumns(model, connection, tableNameConstructor, tableLookup);
-      this.ReadForeignKeys(model, connection, tableNameConstructor, tableLookup);
-      this.ReadIndexes(model, connection, tableNameConstructor, tableLookup);
+      this.ReadColumns(model, connection, queries, tableLookup);
+      this.ReadForeignKeys(model, connection, queries, tableLookup);
+      this.ReadIndexes(model, connection, queries, tableLookup);
     }
 
     /// <summary>
     /// The query's first column must be the table key in the same form the lookup uses:
     /// "SCHEMA.NAME", or just "NAME" when the schema is empty.
     /// </summary>
-    protected abstract string GetColumnsSql(DbConnection connection, cj queries);
+    protected abstract string GetColumnsSql(DbConnection connection, TableQueries queries);
 
-    private void ReadColumns(DatabaseModel model, DbConnection connection, cj queries, Dictionary<string, TableModel> tableLookup)
+    private void ReadColumns(DatabaseModel model, DbConnection connection, TableQueries queries, Dictionary<string, TableModel> tableLookup)
     {
       using (DbCommand command = connection.CreateCommand())
       {
@@ -70,9 +70,9 @@ namespace Devart.Common.Entity.Design
     /// Expected row layout: 0 key name, 1 table key, 2 column, 3 principal table key, 4 principal
     /// column, 5 ordinal (nullable), 6 delete action (nullable).
     /// </summary>
-    protected abstract string GetForeignKeysSql(DbConnection connection, cj queries);
+    protected abstract string GetForeignKeysSql(DbConnection connection, TableQueries queries);
 
-    private void ReadForeignKeys(DatabaseModel model, DbConnection connection, cj queries, Dictionary<string, TableModel> tableLookup)
+    private void ReadForeignKeys(DatabaseModel model, DbConnection connection, TableQueries queries, Dictionary<string, TableModel> tableLookup)
     {
       using (DbCommand command = connection.CreateCommand())
       {
@@ -119,9 +119,9 @@ namespace Devart.Common.Entity.Design
     /// Expected row layout: 0 index name, 1 table key, 2 column, 3 ordinal (nullable), 4 uniqueness
     /// (nullable, passed to ParseIsUnique).
     /// </summary>
-    protected abstract string GetIndexesSql(DbConnection connection, cj queries);
+    protected abstract string GetIndexesSql(DbConnection connection, TableQueries queries);
 
-    protected virtual void ReadIndexes(DatabaseModel model, DbConnection connection, cj queries, Dictionary<string, TableModel> tableLookup)
+    protected virtual void ReadIndexes(DatabaseModel model, DbConnection connection, TableQueries queries, Dictionary<string, TableModel> tableLookup)
     {
       using (DbCommand command = connection.CreateCommand())
       {
@@ -140,25 +140,25 @@ namespace Devart.Common.Entity.Design
             if (tableLookup.TryGetValue(tableName, out table))
             {
               string compositeIndexName = tableName + "." + index;
-              indices.TryGetValue(compositeIndexName, out var indexLive);
-              if (indexLive == null)
+              indices.TryGetValue(compositeIndexName, out var indexModel);
+              if (indexModel == null)
               {
                 object uniqueness = reader.IsDBNull(4) ? null : reader.GetValue(4);
-                indexLive = this.AddIndex(table, index, uniqueness);
-                indices.Add(compositeIndexName, indexLive);
+                indexModel = this.AddIndex(table, index, uniqueness);
+                indices.Add(compositeIndexName, indexModel);
               }
 
               string columnName = reader.GetString(2);
               int ordinal = reader.IsDBNull(3) ? -1 : reader.GetInt32(3);
               // An index naming any column the table model lacks is marked for removal; its
               // remaining rows are still consumed, so the index is removed as a whole afterwards.
-              if (!this.AddIndexColumn(indexLive, table, columnName, ordinal, reader))
+              if (!this.AddIndexColumn(indexModel, table, columnName, ordinal, reader))
               {
                 if (indexesToBeFiltered == null)
                   indexesToBeFiltered = new List<IndexModel>();
 
-                if (!indexesToBeFiltered.Contains(indexLive))
-                  indexesToBeFiltered.Add(indexLive);
+                if (!indexesToBeFiltered.Contains(indexModel))
+                  indexesToBeFiltered.Add(indexModel);
               }
             }
           }

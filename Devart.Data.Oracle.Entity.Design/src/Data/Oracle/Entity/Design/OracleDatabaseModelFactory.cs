@@ -24,9 +24,9 @@ namespace Devart.Data.Oracle.Entity.Design
       return new OracleConnection();
     }
 
-    protected override cj CreateQueries()
+    protected override TableQueries CreateQueries()
     {
-      return new cj();
+      return new TableQueries();
     }
 
     protected override string GetTableListSql(DbConnection connection, TableSelectionSet tableSelectionSet)
@@ -38,7 +38,7 @@ namespace Devart.Data.Oracle.Entity.Design
     /// Row: table key, name, type, nullable, default, char length, byte length, precision, scale,
     /// primary-key position.
     /// </summary>
-    protected override string GetColumnsSql(DbConnection connection, cj queries)
+    protected override string GetColumnsSql(DbConnection connection, TableQueries queries)
     {
       return "SELECT c.owner || '.' || c.table_name, c.column_name, c.data_type, c.nullable, c.data_default, c.char_length, c.data_length, "
         + "c.data_precision, c.data_scale, (SELECT cc.position FROM sys.all_constraints k JOIN sys.all_cons_columns cc "
@@ -68,7 +68,7 @@ namespace Devart.Data.Oracle.Entity.Design
         column.SetPrimaryKeyOrdinal(reader.GetInt32(9));
     }
 
-    protected override string GetForeignKeysSql(DbConnection connection, cj queries)
+    protected override string GetForeignKeysSql(DbConnection connection, TableQueries queries)
     {
       return "SELECT k.constraint_name, k.owner || '.' || k.table_name, c.column_name, r.owner || '.' || r.table_name, rc.column_name, "
         + "c.position, k.delete_rule FROM sys.all_constraints k "
@@ -78,7 +78,7 @@ namespace Devart.Data.Oracle.Entity.Design
         + "WHERE k.constraint_type = 'R' ORDER BY k.owner, k.table_name, k.constraint_name, c.position";
     }
 
-    protected override string GetIndexesSql(DbConnection connection, cj queries)
+    protected override string GetIndexesSql(DbConnection connection, TableQueries queries)
     {
       return "SELECT i.index_name, i.table_owner || '.' || i.table_name, c.column_name, c.column_position, i.uniqueness "
         + "FROM sys.all_indexes i JOIN sys.all_ind_columns c ON c.index_owner = i.owner AND c.index_name = i.index_name "

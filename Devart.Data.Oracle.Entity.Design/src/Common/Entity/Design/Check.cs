@@ -5,12 +5,12 @@ namespace Devart.Common.Entity.Design
   /// <summary>
   /// Argument checks.
   /// </summary>
-  internal static class x
+  internal static class Check
   {
     /// <summary>
     /// The argument must not be null.
     /// </summary>
-    public static void a(object value, string parameterName)
+    public static void NotNull(object value, string parameterName)
     {
       if (value == null)
         throw new ArgumentNullException(parameterName);
@@ -19,9 +19,9 @@ namespace Devart.Common.Entity.Design
     /// <summary>
     /// The string argument must be neither null nor empty.
     /// </summary>
-    public static void b(string value, string parameterName)
+    public static void NotEmpty(string value, string parameterName)
     {
-      a(value, parameterName);
+      NotNull(value, parameterName);
       if (value.Length == 0)
         throw new ArgumentException("The string argument '" + parameterName + "' cannot be empty.", parameterName);
     }

@@ -6,11 +6,11 @@ namespace Devart.Common.Entity.Design
   /// The tables a model is read for, gathered before the column, foreign-key and index queries are
   /// made.
   /// </summary>
-  internal class cj
+  internal class TableQueries
   {
     private readonly List<KeyValuePair<string, string>> tables = new List<KeyValuePair<string, string>>();
 
-    public void a(string schema, string name)
+    public void AddTable(string schema, string name)
     {
       tables.Add(new KeyValuePair<string, string>(schema, name));
     }
