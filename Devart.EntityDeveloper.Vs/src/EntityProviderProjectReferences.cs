@@ -164,13 +164,13 @@ namespace Devart.EntityDeveloper.Vs
         return devartProviderAssemblyName;
 
       string providerEntityFolder = providerFolder + frameworkPath;
-      string pr = Path.Combine(providerEntityFolder, devartProviderAssemblyName + ".dll");
+      string providerAssemblyPath = Path.Combine(providerEntityFolder, devartProviderAssemblyName + ".dll");
 
-      if (!File.Exists(pr))
+      if (!File.Exists(providerAssemblyPath))
         return devartProviderAssemblyName;
 
       // Loads from a byte array, so the DLL file is not held open by the load.
-      var providerAssembly = Assembly.Load(File.ReadAllBytes(pr));
+      var providerAssembly = Assembly.Load(File.ReadAllBytes(providerAssemblyPath));
       return providerAssembly.GetName().FullName;
     }
 

@@ -63,7 +63,7 @@ namespace Devart.EntityDeveloper.Vs
             // The project is set only when the outermost folder sits directly under a project;
             // otherwise Project stays empty.
             if (selectedItem.Parent != null && selectedItem.Parent.Type == OutputProjectItemType.Project)
-              outputInfo.Project = selectedItem.Parent != null ? selectedItem.Parent.Name : null;            
+              outputInfo.Project = selectedItem.Parent.Name;            
             break;
         }
       }
@@ -161,7 +161,7 @@ namespace Devart.EntityDeveloper.Vs
       if (project.Object == null || project.IsWebSite())
         return null;
       ProjectAssembliesCollector searcher = project.CreateAssembliesCollector();
-      ProjectAssembly[] assemblies = searcher.GetReferecedAssemblies();
+      ProjectAssembly[] assemblies = searcher.GetReferencedAssemblies();
       ProjectAssembly assembly = assemblies.FirstOrDefault(x => x.Name == assemblyName);
       if (assembly == null)
         foreach (ProjectAssembly projectAssembly in assemblies)
@@ -191,14 +191,14 @@ namespace Devart.EntityDeveloper.Vs
             return System.IO.Path.GetDirectoryName(project.Properties.Item("FullPath").Value.ToString());
       }
       
-      object[] objs = (object[])this._dte.ActiveSolutionProjects;
-      if (objs.Length == 0)
+      object[] activeProjects = (object[])this._dte.ActiveSolutionProjects;
+      if (activeProjects.Length == 0)
       {
         return "";
       }
-      Project project2 = (Project)objs[0];
-      if ((project2.Object != null && !project2.IsWebSite()))
-        return System.IO.Path.GetDirectoryName(project2.Properties.Item("FullPath").Value.ToString());
+      Project activeProject = (Project)activeProjects[0];
+      if (activeProject.Object != null && !activeProject.IsWebSite())
+        return System.IO.Path.GetDirectoryName(activeProject.Properties.Item("FullPath").Value.ToString());
       return "";
     }
 

@@ -66,7 +66,7 @@ namespace Devart.EntityDeveloper.Vs.EdmxProvider
     /// A reference whose file exists gets that assembly's full name; any other keeps its simple
     /// name.
     /// </summary>
-    public ProjectAssembly[] GetReferecedAssemblies()
+    public ProjectAssembly[] GetReferencedAssemblies()
     {
       List<ProjectAssembly> assemblies = new List<ProjectAssembly>();
       foreach (VSLangProj.Reference reference in ((VSLangProj.VSProject)project.Object).References)
