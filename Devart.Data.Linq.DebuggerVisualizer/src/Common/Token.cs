@@ -1,7 +1,7 @@
 namespace Devart.Common
 {
 	/// <summary>
-	/// Token categories; only Kind8 and Kind9 are used here, by the EmptyToken and NullToken
+	/// Token categories; only Empty and Null are used here, by the EmptyToken and NullToken
 	/// sentinels.
 	/// </summary>
 	internal enum TokenKind
@@ -14,8 +14,8 @@ namespace Devart.Common
 		Kind5 = 5,
 		Kind6 = 6,
 		Kind7 = 7,
-		Kind8 = 8,
-		Kind9 = 9,
+		Empty = 8,
+		Null = 9,
 		Kind10 = 10
 	}
 
@@ -25,8 +25,8 @@ namespace Devart.Common
 		/// Shared sentinels with zero positions; callers can compare by reference instead of
 		/// allocating new empty tokens.
 		/// </summary>
-		public static Token EmptyToken = new Token(TokenKind.Kind8, "", 0, 0, 0, 0, 0);
-		public static Token NullToken = new Token(TokenKind.Kind9, null, 0, 0, 0, 0, 0);
+		public static Token EmptyToken = new Token(TokenKind.Empty, "", 0, 0, 0, 0, 0);
+		public static Token NullToken = new Token(TokenKind.Null, null, 0, 0, 0, 0, 0);
 
 		public readonly TokenKind Kind;
 		public readonly object Value;
