@@ -11,8 +11,7 @@ namespace Devart.Common
 		public static uint ReadUInt32LittleEndian(byte[] block, int inOffset)
 		{ 
 			// Byte at inOffset is least significant. For example, 01 02 03 04 reads as 0x04030201.
-			var result = (uint)block[inOffset] | ((uint)block[inOffset + 1]) << 8 | ((uint)block[inOffset + 2]) << 16 | ((uint)block[inOffset + 3]) << 24; 
-			return result; 
+			return (uint)block[inOffset] | ((uint)block[inOffset + 1]) << 8 | ((uint)block[inOffset + 2]) << 16 | ((uint)block[inOffset + 3]) << 24;
 		}
 		public static void WriteUInt32LittleEndian(uint w, byte[] block, int outOffset)
 		{ 
@@ -24,8 +23,7 @@ namespace Devart.Common
 		public static uint ReadUInt32BigEndian(byte[] block, int inOffset)
 		{ 
 			// Byte at inOffset is most significant. For example, 01 02 03 04 reads as 0x01020304.
-			var result = (uint)(((block[inOffset] << 24) | block[inOffset + 1] << 16) | block[inOffset + 2] << 8) | block[inOffset + 3]; 
-			return result; 
+			return (uint)(((block[inOffset] << 24) | block[inOffset + 1] << 16) | block[inOffset + 2] << 8) | block[inOffset + 3];
 		}
 
 		public static void WriteUInt32BigEndian(uint w, byte[] block, int outOffset)

@@ -547,7 +547,6 @@ namespace Devart.Data.Oracle.Wizards
                     // The field is named as CreateClass names it, or the generated statements
                     // will refer to fields that do not exist.
                     fieldName = GetFieldName(overType, i, className);
-                    var types = GetTypeForValue(attribute.DbType, UseNullableTypes, false);
 
                     cr.Statements.Add(new CodeAssignStatement(
                         new CodeVariableReferenceExpression("attributeValue"),
@@ -798,7 +797,6 @@ namespace Devart.Data.Oracle.Wizards
                 if (IsUsed(spi, attribute))
                 {
                     fieldName = GetFieldName(overType, i, className);
-                    var types = GetTypeForValue(attribute.DbType, UseNullableTypes, false);
 
                     cc.Statements.Add(new CodeAssignStatement(
                         new CodeVariableReferenceExpression("attributeValue"),
