@@ -62,7 +62,7 @@ namespace Devart.Data.Oracle.Entity
 		public void AddIntArgument(int val)
 		{
 			WriteNext();
-			Write_i(val);
+			WriteInteger(val);
 		}
 
 		/// <summary>
@@ -75,10 +75,10 @@ namespace Devart.Data.Oracle.Entity
 			if (!val.HasValue)
 				WriteNull();
 			else
-				Write_i(val.Value);
+				WriteInteger(val.Value);
 		}
 
-		private void Write_i(int val)
+		private void WriteInteger(int val)
 		{
 			// Invariant culture keeps the number free of locale-specific formatting.
 			_sql.Append(val.ToString(CultureInfo.InvariantCulture));
