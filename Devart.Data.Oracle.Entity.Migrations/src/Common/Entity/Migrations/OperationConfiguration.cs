@@ -26,7 +26,7 @@ namespace Devart.Common.Entity.Migrations
       return HasMetadata(op) && op.AnonymousArguments.ContainsKey(name);
     }
 
-    public static object CloneMetadataValue(MigrationOperation op, string name)
+    public static object ReadMetadataValue(MigrationOperation op, string name)
     {
       return op.AnonymousArguments[name];
     }
@@ -34,19 +34,19 @@ namespace Devart.Common.Entity.Migrations
     /// <summary>
     /// Gives the value under the name, or the default when the name is absent.
     /// </summary>
-    public static T CloneMetadataValue<T>(MigrationOperation op, string name, T @default)
+    public static T ReadMetadataValue<T>(MigrationOperation op, string name, T @default)
     {
-      return HasMetadataValue(op, name) ? (T)CloneMetadataValue(op, name) : @default;
+      return HasMetadataValue(op, name) ? (T)ReadMetadataValue(op, name) : @default;
     }
 
-    public static bool CloneBooleanMetadataValue(MigrationOperation op, string name, bool @default)
+    public static bool ReadBooleanMetadataValue(MigrationOperation op, string name, bool @default)
     {
-      return CloneMetadataValue(op, name, @default);
+      return ReadMetadataValue(op, name, @default);
     }
 
-    public static string CloneStringMetadataValue(MigrationOperation op, string name, string @default)
+    public static string ReadStringMetadataValue(MigrationOperation op, string name, string @default)
     {
-      return CloneMetadataValue(op, name, @default);
+      return ReadMetadataValue(op, name, @default);
     }
   }
 }

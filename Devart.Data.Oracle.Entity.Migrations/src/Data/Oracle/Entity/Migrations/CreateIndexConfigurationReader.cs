@@ -23,16 +23,16 @@ namespace Devart.Data.Oracle.Entity.Migrations
 
       // Each value falls back to the current field, so a key missing from the metadata leaves the
       // default in place rather than clearing it.
-      config.IsBitmap = MigrationOperationValues.CloneBooleanMetadataValue(op, "IsBitmap", config.IsBitmap);
-      config.Reversed = MigrationOperationValues.CloneBooleanMetadataValue(op, "Reversed", config.Reversed);
-      config.Unsorted = MigrationOperationValues.CloneBooleanMetadataValue(op, "Unsorted", config.Unsorted);
-      config.Unlogged = MigrationOperationValues.CloneBooleanMetadataValue(op, "Unlogged", config.Unlogged);
-      config.Expression = MigrationOperationValues.CloneStringMetadataValue(op, "Expression", config.Expression);
-      config.Tablespace = MigrationOperationValues.CloneStringMetadataValue(op, "Tablespace", config.Tablespace);
-      config.CtxIndexType = CloneCtxIndexType(op, config.CtxIndexType);
-      config.CtxIndexSet = MigrationOperationValues.CloneStringMetadataValue(op, "CtxIndexSet", config.CtxIndexSet);
-      config.CtxIndexSetColumns = MigrationOperationValues.CloneStringMetadataValue(op, "CtxIndexSetColumns", config.CtxIndexSetColumns);
-      config.CtxParameters = MigrationOperationValues.CloneStringMetadataValue(op, "CtxParameters", config.CtxParameters);
+      config.IsBitmap = MigrationOperationValues.ReadBooleanMetadataValue(op, "IsBitmap", config.IsBitmap);
+      config.Reversed = MigrationOperationValues.ReadBooleanMetadataValue(op, "Reversed", config.Reversed);
+      config.Unsorted = MigrationOperationValues.ReadBooleanMetadataValue(op, "Unsorted", config.Unsorted);
+      config.Unlogged = MigrationOperationValues.ReadBooleanMetadataValue(op, "Unlogged", config.Unlogged);
+      config.Expression = MigrationOperationValues.ReadStringMetadataValue(op, "Expression", config.Expression);
+      config.Tablespace = MigrationOperationValues.ReadStringMetadataValue(op, "Tablespace", config.Tablespace);
+      config.CtxIndexType = ReadCtxIndexType(op, config.CtxIndexType);
+      config.CtxIndexSet = MigrationOperationValues.ReadStringMetadataValue(op, "CtxIndexSet", config.CtxIndexSet);
+      config.CtxIndexSetColumns = MigrationOperationValues.ReadStringMetadataValue(op, "CtxIndexSetColumns", config.CtxIndexSetColumns);
+      config.CtxParameters = MigrationOperationValues.ReadStringMetadataValue(op, "CtxParameters", config.CtxParameters);
 
       return config;
     }
@@ -41,13 +41,13 @@ namespace Devart.Data.Oracle.Entity.Migrations
     /// The text-index type is read by its own check because it is an enum and has no typed reader;
     /// a missing key keeps the given default.
     /// </summary>
-    private static CtxIndexType CloneCtxIndexType(MigrationOperation op, CtxIndexType @default)
+    private static CtxIndexType ReadCtxIndexType(MigrationOperation op, CtxIndexType @default)
     {
       if (!MigrationOperationValues.HasMetadataValue(op, "CtxIndexType"))
         return @default;
       // The stored value must already be a CtxIndexType, otherwise this cast throws
       // InvalidCastException.
-      return (CtxIndexType)MigrationOperationValues.CloneMetadataValue(op, "CtxIndexType");
+      return (CtxIndexType)MigrationOperationValues.ReadMetadataValue(op, "CtxIndexType");
     }
 
     #endregion

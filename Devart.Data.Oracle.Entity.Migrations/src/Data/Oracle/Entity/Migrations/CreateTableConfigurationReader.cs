@@ -21,10 +21,10 @@ namespace Devart.Data.Oracle.Entity.Migrations
         return config;
 
       // A missing Tablespace key keeps the provider default instead of replacing it with null.
-      config.Tablespace = MigrationOperationValues.CloneStringMetadataValue(op, "Tablespace", config.Tablespace);
-      config.Unlogged = MigrationOperationValues.CloneBooleanMetadataValue(op, "Unlogged", config.Unlogged);
-      config.IdentityTriggerName = MigrationOperationValues.CloneStringMetadataValue(op, "IdentityTriggerName", config.IdentityTriggerName);
-      config.IdentitySequenceName = MigrationOperationValues.CloneStringMetadataValue(op, "IdentitySequenceName", config.IdentitySequenceName);
+      config.Tablespace = MigrationOperationValues.ReadStringMetadataValue(op, "Tablespace", config.Tablespace);
+      config.Unlogged = MigrationOperationValues.ReadBooleanMetadataValue(op, "Unlogged", config.Unlogged);
+      config.IdentityTriggerName = MigrationOperationValues.ReadStringMetadataValue(op, "IdentityTriggerName", config.IdentityTriggerName);
+      config.IdentitySequenceName = MigrationOperationValues.ReadStringMetadataValue(op, "IdentitySequenceName", config.IdentitySequenceName);
 
       return config;
     }

@@ -20,8 +20,8 @@ namespace Devart.Data.Oracle.Entity.Migrations
       if (!MigrationOperationValues.HasMetadata(op))
         return config;
 
-      config.Force = MigrationOperationValues.CloneBooleanMetadataValue(op, "Force", config.Force);
-      config.CtxIndexSet = MigrationOperationValues.CloneStringMetadataValue(op, "CtxIndexSet", config.CtxIndexSet);
+      config.Force = MigrationOperationValues.ReadBooleanMetadataValue(op, "Force", config.Force);
+      config.CtxIndexSet = MigrationOperationValues.ReadStringMetadataValue(op, "CtxIndexSet", config.CtxIndexSet);
 
       return config;
     }

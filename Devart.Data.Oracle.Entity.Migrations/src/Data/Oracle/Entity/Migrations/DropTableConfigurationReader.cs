@@ -19,8 +19,8 @@ namespace Devart.Data.Oracle.Entity.Migrations
         return config;
 
       // The flag is nullable, so null means not set, which differs from an explicit false.
-      config.IdentitySequenceDroppingEnabled = MigrationOperationValues.CloneMetadataValue(op, "IdentitySequenceDroppingEnabled", config.IdentitySequenceDroppingEnabled);
-      config.IdentitySequenceName = MigrationOperationValues.CloneStringMetadataValue(op, "IdentitySequenceName", config.IdentitySequenceName);
+      config.IdentitySequenceDroppingEnabled = MigrationOperationValues.ReadMetadataValue(op, "IdentitySequenceDroppingEnabled", config.IdentitySequenceDroppingEnabled);
+      config.IdentitySequenceName = MigrationOperationValues.ReadStringMetadataValue(op, "IdentitySequenceName", config.IdentitySequenceName);
 
       return config;
     }
