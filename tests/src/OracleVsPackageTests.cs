@@ -129,7 +129,7 @@ namespace Tests
 			internal override Devart.Common.Addin.AddinInfo GetProviderInfo()
 			{
 				Devart.Common.Addin.AddinInfo info = base.GetProviderInfo();
-				info.Keywords = new[] { "Missing.First, Missing.Assembly", "Missing.Second, Missing.Assembly" }.Concat(info.Keywords).ToArray();
+				info.ToolboxItemTypes = new[] { "Missing.First, Missing.Assembly", "Missing.Second, Missing.Assembly" }.Concat(info.ToolboxItemTypes).ToArray();
 				return info;
 			}
 		}
@@ -180,7 +180,7 @@ namespace Tests
 			Sample.Write(Path.Combine(viewer, "HlpViewer.exe"), "#!/bin/sh\necho \"$@\" > " + calls + "\n");
 			System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(viewer, "HlpViewer.exe")).WaitForExit();
 			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v2.3").SetValue("AppRoot", viewer);
-			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v2.3\Products\" + Sample.ProviderInfo.ProviderName + "\\" + Sample.ProviderInfo.Edition).Close();
+			Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Help\v2.3\Products\" + Sample.ProviderInfo.ProviderName + "\\" + Sample.ProviderInfo.DocumentationTitle).Close();
 			session.Command(0x0100).Invoke();
 			string arguments = WaitForText(calls);
 			Assert.StartsWith("/catalogName VisualStudio15 /helpQuery method=f1&query=devart.", arguments);
@@ -242,7 +242,7 @@ namespace Tests
 			Assert.Contains("Database tools for Oracle", offer);
 			Assert.Equal("1", Registry.CurrentUser.OpenSubKey(@"Software\Devart\DbTools").GetValue("DbToolsOracleDontShowAddIn"));
 
-			Registry.CurrentUser.DeleteSubKeyTree(Sample.ProviderInfo.ProviderVersion, false);
+			Registry.CurrentUser.DeleteSubKeyTree(Sample.ProviderInfo.RegistryPath, false);
 			Assert.Null(WinFormsDriver.WhileShown(new Session().StartUp, form => WinFormsDriver.AllText(form)));
 		}
 

@@ -1,20 +1,20 @@
 namespace Devart.Common.Addin
 {
   /// <summary>
-  /// Descriptive data about the provider, such as name, version, publisher, support contacts and
-  /// edition.
+  /// Descriptive data about the provider: its name, registry path, toolbox items, documentation and
+  /// feedback page.
   /// </summary>
   internal struct AddinInfo
   {
     public string ProviderName;
-    public string ProviderVersion;
+    public string RegistryPath;
     public string Publisher;
-    public string Copyright;
-    public string Website;
-    public string[] Keywords;
-    public string SupportEmail;
+    public string ToolboxCategory;
+    public string FeedbackUrl;
+    public string[] ToolboxItemTypes;
+    public string DocumentationName;
     public string SupportUrl;
     public string LicenseName;
-    public string Edition;
+    public string DocumentationTitle;
   }
 }

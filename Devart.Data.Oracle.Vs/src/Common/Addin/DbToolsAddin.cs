@@ -57,7 +57,7 @@ namespace Devart.Common.Addin
     {
       VsHelpMode helpMode = DesignHelpers.GetHelpMode();
       IHelp help = null;
-      string onlineUrl = string.Format("http://www.vendor.example/dotconnect/{0}/docs/", info.SupportEmail);
+      string onlineUrl = string.Format("http://www.vendor.example/dotconnect/{0}/docs/", info.DocumentationName);
 
       switch (helpMode)
       {
@@ -68,10 +68,10 @@ namespace Devart.Common.Addin
           {
             if (helpMode == VsHelpMode.HelpViewer10)
             {
-              help.DisplayTopicFromURL(string.Format("ms-xhelp:///?method=f1&query=devart.dotconnect.{0}&product=vs&productversion=100&locale=en-us", info.SupportEmail));
+              help.DisplayTopicFromURL(string.Format("ms-xhelp:///?method=f1&query=devart.dotconnect.{0}&product=vs&productversion=100&locale=en-us", info.DocumentationName));
               return;
             }
-            help.DisplayTopicFromURL(string.Format("ms-help://Devart.Data.{0}/dc{0}/Overview.html", info.SupportEmail));
+            help.DisplayTopicFromURL(string.Format("ms-help://Devart.Data.{0}/dc{0}/Overview.html", info.DocumentationName));
             return;
           }
           Process.Start(onlineUrl);
@@ -104,7 +104,7 @@ namespace Devart.Common.Addin
               break;
           }
 
-          string arguments = string.Format("/catalogName VisualStudio{0} /helpQuery method=f1&query=devart.dotconnect.{1}&locale=en-us", catalogVersion, info.SupportEmail);
+          string arguments = string.Format("/catalogName VisualStudio{0} /helpQuery method=f1&query=devart.dotconnect.{1}&locale=en-us", catalogVersion, info.DocumentationName);
           RegistryKey helpKey = Registry.LocalMachine.OpenSubKey(string.Format(@"SOFTWARE\Microsoft\Help\{0}", viewerVersion));
           if (helpKey != null)
           {
@@ -113,7 +113,7 @@ namespace Devart.Common.Addin
             if (!string.IsNullOrEmpty(viewerPath))
             {
               viewerPath = Path.Combine(viewerPath, "HlpViewer.exe");
-              if (File.Exists(viewerPath) && DesignHelpers.IsHelpInstalled(helpMode, info.ProviderName, info.Edition))
+              if (File.Exists(viewerPath) && DesignHelpers.IsHelpInstalled(helpMode, info.ProviderName, info.DocumentationTitle))
               {
                 Process.Start(viewerPath, arguments);
                 return;
@@ -158,7 +158,7 @@ namespace Devart.Common.Addin
         }
 
         string helperService;
-        using (RegistryKey key = Registry.LocalMachine.OpenSubKey(info.ProviderVersion))
+        using (RegistryKey key = Registry.LocalMachine.OpenSubKey(info.RegistryPath))
         {
           helperService = key == null ? null : (string)key.GetValue("DswHelperServiceNET2", null);
         }
@@ -198,7 +198,7 @@ namespace Devart.Common.Addin
     internal void OpenFeedbackPage()
     {
       RegistryKey browserKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Classes\htmlfile\shell\open\command");
-      string command = info.Website;
+      string command = info.FeedbackUrl;
       if (browserKey != null)
       {
         command = (string)browserKey.GetValue("") + " " + command;
@@ -238,10 +238,10 @@ namespace Devart.Common.Addin
     internal void OnLoad(IUIService uiService)
     {
       Utils.DesignMode = true;
-      RegistryKey key = Registry.CurrentUser.CreateSubKey(info.ProviderVersion);
+      RegistryKey key = Registry.CurrentUser.CreateSubKey(info.RegistryPath);
       if ((string)key.GetValue(FirstLoadValueName + dte.Version, "1") == "1")
       {
-        AddToolboxItems(dte, info.Copyright, info.Keywords);
+        AddToolboxItems(dte, info.ToolboxCategory, info.ToolboxItemTypes);
         firstLoadKey = key;
       }
       else

@@ -47,9 +47,9 @@ namespace Devart.Common.Vs
     protected abstract DbToolsAddin GetAddin();
 
     // Used for Inno setup helpfiles selection check
-    protected abstract string GetCompanyName();
-    protected abstract string GetProductVersion();
-    protected abstract string GetInstallId();
+    protected abstract string GetProductShortName();
+    protected abstract string GetShortVersion();
+    protected abstract string GetEditionName();
 
     #endregion
 
@@ -67,43 +67,43 @@ namespace Devart.Common.Vs
       OleMenuCommandService mcs = GetService(typeof(IMenuCommandService)) as OleMenuCommandService;
       if (mcs != null)
       {
-        MenuCommand mc = new MenuCommand(new EventHandler(OnDocumentationClick), new CommandID(GetCommandSetGuid(), 0x0100));
+        MenuCommand mc = new MenuCommand(new EventHandler(OnDocumentationClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.DocumentationCommand));
         mc.Visible = IsHelpFilesSelected();
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnToolWindowClick), new CommandID(GetCommandSetGuid(), 0x0200));
+        mc = new MenuCommand(new EventHandler(OnToolWindowClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.ToolWindowCommand));
         mc.Visible = GetAddin().IsDocumentationVisible();
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnDataSetWizardClick), new CommandID(GetCommandSetGuid(), 0x0300));
+        mc = new MenuCommand(new EventHandler(OnDataSetWizardClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.DataSetWizardCommand));
         mc.Visible = GetAddin().IsDataSetWizardVisible();
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnMigrationWizardClick), new CommandID(GetCommandSetGuid(), 0x0500));
+        mc = new MenuCommand(new EventHandler(OnMigrationWizardClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.MigrationWizardCommand));
         mc.Visible = GetAddin().IsMigrationWizardVisible();
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnUpgradeWizardClick), new CommandID(GetCommandSetGuid(), 0x0400));
+        mc = new MenuCommand(new EventHandler(OnUpgradeWizardClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.UpgradeWizardCommand));
         mc.Visible = GetAddin().IsUpgradeVisible();
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnLinqUpgradeClick), new CommandID(GetCommandSetGuid(), 0x1300));
+        mc = new MenuCommand(new EventHandler(OnLinqUpgradeClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.LinqUpgradeCommand));
         mc.Visible = GetAddin().IsLinqUpgradeVisible();
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnDbMonitorClick), new CommandID(GetCommandSetGuid(), 0x0600));
+        mc = new MenuCommand(new EventHandler(OnDbMonitorClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.DbMonitorCommand));
         if (!GetAddin().IsDbMonitorVisible() || !Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
           mc.Visible = false;
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnLicenseClick), new CommandID(GetCommandSetGuid(), 0x1200));
+        mc = new MenuCommand(new EventHandler(OnLicenseClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.LicenseCommand));
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnWebsiteClick), new CommandID(GetCommandSetGuid(), 0x0700));
+        mc = new MenuCommand(new EventHandler(OnWebsiteClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.WebsiteCommand));
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnDbMonitorDownloadClick), new CommandID(GetCommandSetGuid(), 0x0800));
+        mc = new MenuCommand(new EventHandler(OnDbMonitorDownloadClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.DbMonitorDownloadCommand));
         if (!GetAddin().IsDbMonitorVisible() || Devart.Common.Design.DbMonitorDesigner.IsDbMonitorInstalled())
           mc.Visible = false;
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnDownloadToolsClick), new CommandID(GetCommandSetGuid(), 0x0900));
+        mc = new MenuCommand(new EventHandler(OnDownloadToolsClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.DownloadToolsCommand));
         if (!this.GetAddin().GetDbToolsHelper().EnableInCurrentVs || DownloadDialog.GetCondition(this.GetAddin().GetDbToolsHelper().DbToolsCondition))
           mc.Visible = false;
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnSupportClick), new CommandID(GetCommandSetGuid(), 0x1000));
+        mc = new MenuCommand(new EventHandler(OnSupportClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.SupportCommand));
         mcs.AddCommand(mc);
-        mc = new MenuCommand(new EventHandler(OnSettingsClick), new CommandID(GetCommandSetGuid(), 0x1100));
+        mc = new MenuCommand(new EventHandler(OnSettingsClick), new CommandID(GetCommandSetGuid(), (int)AddinCommandIds.SettingsCommand));
         mcs.AddCommand(mc);
       }
 
@@ -203,7 +203,7 @@ namespace Devart.Common.Vs
     protected bool IsHelpFilesSelected()
     {
       bool res = true;
-      string regKey = string.Format(@"{0} {1} {2}_is1", GetCompanyName(), GetProductVersion(), GetInstallId());
+      string regKey = string.Format(@"{0} {1} {2}_is1", GetProductShortName(), GetShortVersion(), GetEditionName());
       string innoSetupValueName = "Inno Setup: Deselected Components";
       try
       {

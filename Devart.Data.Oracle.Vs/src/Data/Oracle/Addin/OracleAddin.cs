@@ -39,18 +39,18 @@ namespace Devart.Data.Oracle.Addin
     {
       AddinInfo attributes;
 
-      attributes.Website = String.Format("http://vendor.example/dotconnect/oracle/feedback.html?pn=dotConnect+for+Oracle&pv={0}&pe=Professional&pt=yes&pp=FW2.0&s=2", "9.6.540.0");
-      attributes.SupportEmail = "Oracle";
+      attributes.FeedbackUrl = String.Format("http://vendor.example/dotconnect/oracle/feedback.html?pn=dotConnect+for+Oracle&pv={0}&pe=Professional&pt=yes&pp=FW2.0&s=2", "9.6.540.0");
+      attributes.DocumentationName = "Oracle";
       attributes.SupportUrl = "Oracle";
       attributes.LicenseName = "9.6.540.0";
-      attributes.Edition = "dotConnect for Oracle Documentation";
+      attributes.DocumentationTitle = "dotConnect for Oracle Documentation";
       attributes.ProviderName = "dotConnect for Oracle";
-      attributes.ProviderVersion = @"Software\Devart\dotConnect\Oracle";
+      attributes.RegistryPath = @"Software\Devart\dotConnect\Oracle";
 
       string assemblyName = "Devart.Data.Oracle";
       attributes.Publisher = "O&racle";
-      attributes.Copyright = "Oracle Data";
-      attributes.Keywords = new String[]
+      attributes.ToolboxCategory = "Oracle Data";
+      attributes.ToolboxItemTypes = new String[]
         {
           "Devart.Data.Oracle.OracleConnection, " + assemblyName,
           "Devart.Data.Oracle.OracleCommand, " + assemblyName,

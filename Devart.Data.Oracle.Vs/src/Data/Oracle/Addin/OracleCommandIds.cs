@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle.Addin
   /// </summary>
   internal static class OracleCommandIds
   {
-    public const uint WizardCommand = 40976u;
-    public const uint AboutCommand = 40992u;
+    public const uint ObjectsWizardCommand = 40976u;
+    public const uint PackageWizardCommand = 40992u;
   }
 }

@@ -62,12 +62,11 @@ namespace Devart.Data.Oracle.Vs
 
         // Both commands use the command set returned by GetCommandSetGuid, so their ids must be
         // unique within that set.
-        commandID = new CommandID(GetCommandSetGuid(), (int)OracleCommandIds.WizardCommand);
+        commandID = new CommandID(GetCommandSetGuid(), (int)OracleCommandIds.ObjectsWizardCommand);
         MenuCommand command = new MenuCommand(OnObjectsWizardClick, commandID);
         mcs.AddCommand(command);
 
-        commandID = new CommandID(GetCommandSetGuid(), (int)OracleCommandIds.AboutCommand);
-        // The AboutCommand id is bound to OnPackageWizardClick, which starts the package wizard.
+        commandID = new CommandID(GetCommandSetGuid(), (int)OracleCommandIds.PackageWizardCommand);
         command = new MenuCommand(OnPackageWizardClick, commandID);
         mcs.AddCommand(command);
       }
@@ -145,18 +144,18 @@ namespace Devart.Data.Oracle.Vs
       return null;
     }
 
-    protected override string GetCompanyName()
+    protected override string GetProductShortName()
     {
       return "dotConnect for Oracle";
     }
 
-    protected override string GetProductVersion()
+    protected override string GetShortVersion()
     {
       // Keeps the first two parts of the version, as in "9.6".
       return Devart.Common.Utils.TruncateVersion("9.6.540", 2);
     }
 
-    protected override string GetInstallId()
+    protected override string GetEditionName()
     {
       return "Trial";
     }
