@@ -106,7 +106,7 @@ namespace Ide
 		{
 			if (name != "Help")
 				throw new ArgumentException("No automation object named " + name + ".");
-			return Dispatcher.For<Microsoft.VisualStudio.Help.Interop.IHelp>(Help);
+			return Dispatcher.For<Microsoft.VisualStudio.VSHelp.Help>(Help);
 		}
 
 		/// <summary>

@@ -1,15 +1,4 @@
-// Stand-in for the IDE's help and web-site automation interfaces.
-namespace Microsoft.VisualStudio.Help.Interop
-{
-	/// <summary>
-	/// The IDE's help object.
-	/// </summary>
-	public interface IHelp
-	{
-		void DisplayTopicFromURL(string pszURL);
-	}
-}
-
+// Stand-in for the IDE's web-site automation interface.
 namespace VsWebSite
 {
 	/// <summary>

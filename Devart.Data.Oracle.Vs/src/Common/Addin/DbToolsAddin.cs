@@ -9,8 +9,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
-using Microsoft.VisualStudio.Help.Interop;
-using IHelp = Microsoft.VisualStudio.Help.Interop.IHelp;
+using Help = Microsoft.VisualStudio.VSHelp.Help;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;
 
@@ -56,14 +55,14 @@ namespace Devart.Common.Addin
     internal virtual void ShowHelp()
     {
       VsHelpMode helpMode = DesignHelpers.GetHelpMode();
-      IHelp help = null;
+      Help help = null;
       string onlineUrl = string.Format("http://www.vendor.example/dotconnect/{0}/docs/", info.DocumentationName);
 
       switch (helpMode)
       {
         case VsHelpMode.Help2:
         case VsHelpMode.HelpViewer10:
-          help = dte.GetObject("Help") as IHelp;
+          help = dte.GetObject("Help") as Help;
           if (help != null)
           {
             if (helpMode == VsHelpMode.HelpViewer10)
