@@ -55,12 +55,12 @@ namespace Devart.Common.Wizards
 
 			// Each selected provider gets its own pass over the text the previous pass produced,
 			// so later patterns see names already rewritten.
-			if ((ProviderFlags & WizardProviderKinds.Native) != 0)
+			if ((ProviderFlags & WizardProviderKinds.Odbc) != 0)
 			{
 				Regex regOdbcNET1x = new Regex(odbcNET1xPattern);
 				sourceCode = regOdbcNET1x.Replace(sourceCode, new MatchEvaluator(OnMatch));
 			}
-			if ((ProviderFlags & WizardProviderKinds.Legacy) != 0)
+			if ((ProviderFlags & WizardProviderKinds.OleDb) != 0)
 			{
 				Regex regOleDbNET1x = new Regex(oleDbNET1xPattern);
 				sourceCode = regOleDbNET1x.Replace(sourceCode, new MatchEvaluator(OnMatch));
@@ -80,12 +80,12 @@ namespace Devart.Common.Wizards
 				Regex regOracleManagedDataAccessNET = new Regex(OracleManagedDataAccessNETPattern);
 				sourceCode = regOracleManagedDataAccessNET.Replace(sourceCode, new MatchEvaluator(OnMatch));
 			}
-			if ((ProviderFlags & WizardProviderKinds.Extra) != 0)
+			if ((ProviderFlags & WizardProviderKinds.SqlClient) != 0)
 			{
 				Regex regSqlClientNET1x = new Regex(sqlClientNET1xPattern);
 				sourceCode = regSqlClientNET1x.Replace(sourceCode, new MatchEvaluator(OnMatch));
 			}
-			if ((ProviderFlags & WizardProviderKinds.Other) != 0)
+			if ((ProviderFlags & WizardProviderKinds.DB2) != 0)
 			{
 				Regex regDB2NET1x = new Regex(DB2NET1xPattern);
 				sourceCode = regDB2NET1x.Replace(sourceCode, new MatchEvaluator(OnMatch));
@@ -195,64 +195,64 @@ namespace Devart.Common.Wizards
 				// Capture indexes are positions in the whole source, and subtracting m.Index makes
 				// them offsets in m.Value. With m.Index 100 and the capture at 106, the first 6
 				// characters are kept as prefix.
-				int iStart = (int)mtCapture.Index - (int)m.Index;
+				int iStart = mtCapture.Index - m.Index;
 				str.Append(m.Value.Substring(0, iStart));
 				str.Append(GetNamespaceReplacement());
-				iStart += (int)mtCapture.Length;
+				iStart += mtCapture.Length;
 				// The suffix is the whitespace or semicolon that ends the namespace.
-				str.Append(m.Value.Substring(iStart, (int)m.Length - iStart)); // append suffix
+				str.Append(m.Value.Substring(iStart, m.Length - iStart)); // append suffix
 			}
 			else if (m.Groups["namespace"].Success)
 			{
 				Capture mcCapture = m.Groups["namespace"].Captures[0];
 
-				int iStart = (int)mcCapture.Index - (int)m.Index;
+				int iStart = mcCapture.Index - m.Index;
 				str.Append(m.Value.Substring(0, iStart));
 				str.Append(GetNamespaceReplacement());
-				iStart += (int)mcCapture.Length;
+				iStart += mcCapture.Length;
 
 				mcCapture = m.Groups["typename"].Captures[0];
 				// Keeps the text between namespace and type, such as a dot with spaces around it.
-				str.Append(m.Value.Substring(iStart, (int)mcCapture.Index - (int)m.Index - iStart));
-				str.Append(ReplaceData(mcCapture.Value));
-				iStart = (int)mcCapture.Index - (int)m.Index + (int)mcCapture.Length;
+				str.Append(m.Value.Substring(iStart, mcCapture.Index - m.Index - iStart));
+				str.Append(ReplaceTypeName(mcCapture.Value));
+				iStart = mcCapture.Index - m.Index + mcCapture.Length;
 
 				if (m.Groups["member"].Success)
 				{
 					mcCapture = m.Groups["member"].Captures[0];
 					// Keeps the separator and any opening bracket, which lie outside the member
 					// group.
-					str.Append(m.Value.Substring(iStart, (int)mcCapture.Index - (int)m.Index - iStart));
-					str.Append(ReplaceStringProperty(mcCapture.Value));
-					iStart = (int)mcCapture.Index - (int)m.Index + (int)mcCapture.Length;
+					str.Append(m.Value.Substring(iStart, mcCapture.Index - m.Index - iStart));
+					str.Append(ReplaceMemberName(mcCapture.Value));
+					iStart = mcCapture.Index - m.Index + mcCapture.Length;
 				}
 
 				// Adds any closing bracket.
-				str.Append(m.Value.Substring(iStart, (int)m.Length - iStart)); // append suffix
+				str.Append(m.Value.Substring(iStart, m.Length - iStart)); // append suffix
 			}
 			else if (m.Groups["typename"].Success)
 			{
 				Capture mcCapture = m.Groups["typename"].Captures[0];
 
-				int iStart = (int)mcCapture.Index - (int)m.Index;
+				int iStart = mcCapture.Index - m.Index;
 				str.Append(m.Value.Substring(0, iStart));
-				str.Append(ReplaceData(mcCapture.Value));
-				iStart += (int)mcCapture.Length;
+				str.Append(ReplaceTypeName(mcCapture.Value));
+				iStart += mcCapture.Length;
 
 				if (m.Groups["member"].Success)
 				{
 					mcCapture = m.Groups["member"].Captures[0];
-					str.Append(m.Value.Substring(iStart, (int)mcCapture.Index - (int)m.Index - iStart));
-					str.Append(ReplaceStringProperty(mcCapture.Value));
-					iStart = (int)mcCapture.Index - (int)m.Index + (int)mcCapture.Length;
+					str.Append(m.Value.Substring(iStart, mcCapture.Index - m.Index - iStart));
+					str.Append(ReplaceMemberName(mcCapture.Value));
+					iStart = mcCapture.Index - m.Index + mcCapture.Length;
 				}
 
-				str.Append(m.Value.Substring(iStart, (int)m.Length - iStart)); // append suffix
+				str.Append(m.Value.Substring(iStart, m.Length - iStart)); // append suffix
 			}
 			return str.ToString();
 		}
 
-		private string ReplaceData(string name)
+		private string ReplaceTypeName(string name)
 		{
 			// Unknown type names stay as they are, while a namespace before them is still
 			// replaced.
@@ -262,7 +262,7 @@ namespace Devart.Common.Wizards
 			return name;
 		}
 
-		private string ReplaceStringProperty(string name)
+		private string ReplaceMemberName(string name)
 		{
 			int iIndex = MemberNames.IndexOfKey(name);
 			if (iIndex >= 0)

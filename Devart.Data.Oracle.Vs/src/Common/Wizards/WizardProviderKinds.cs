@@ -8,12 +8,12 @@ namespace Devart.Common.Wizards
   [Flags]
   internal enum WizardProviderKinds
   {
-    Native = 1,
-    Legacy = 2,
+    Odbc = 1,
+    OleDb = 2,
     MicrosoftOracleClient = 4,
     OracleOdpNet = 8,
     OracleManagedOdpNet = 16,
-    Extra = 32,
-    Other = 64,
+    SqlClient = 32,
+    DB2 = 64,
   }
 }
